@@ -1,0 +1,21 @@
+namespace EvteLio.Tx.View
+{
+    /// <summary>
+    /// Placement modes for snapping an object's position.
+    /// </summary>
+    public enum PositionSnaps
+    {
+        Free,
+        Corner,
+        Center
+    }
+
+    /// <summary>
+    /// Rotation is either free or snapped to ninety-degree steps.
+    /// </summary>
+    public enum RotationSnaps
+    {
+        Free,
+        NinetyDegrees
+    }
+}
