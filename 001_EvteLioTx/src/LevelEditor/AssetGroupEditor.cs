@@ -1,6 +1,5 @@
 using EvteLio.Tx.View;
 using UnityEditor;
-using Mat = EvteLio.Tx.Material;
 using EvteLio.Tx.Helpers;
 using UnityEngine;
 

@@ -5,6 +5,7 @@ using EvteLio.Tx.Helpers;
 
 namespace EvteLio.Tx.LevelEditor
 {
+    [CustomEditor(typeof(AssetView), true)]
     public class AssetViewEditor : Editor
     {
         protected SerializedProperty assetInitialized;
@@ -291,6 +292,11 @@ namespace EvteLio.Tx.LevelEditor
         protected virtual void OnSceneGUI()
         {
             Event current = Event.current;
+
+            if (current.type == EventType.MouseDown && current.control)
+            {
+                DuplicateCurrent(current);
+            }
 
             //snap to grid when dragging an asset in the scene view
             if (current.type == EventType.MouseDrag)

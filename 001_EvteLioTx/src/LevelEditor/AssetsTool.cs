@@ -286,7 +286,7 @@ namespace EvteLio.Tx.LevelEditor
         {
             string folder = sceneAssetsFolder;
             List<Object> prefabs = new List<Object>();
-            GetAllPrefabsInFolder(Application.dataPath + folder, prefabs, false);
+            GetAllPrefabsInFolder("Assets" + folder, prefabs, false);
 
             List<string> ids = new List<string>();
             foreach (Object prefab in prefabs)

@@ -8,6 +8,7 @@ namespace EvteLio.Tx.LevelEditor
 	/// Header-only editor for GameObjects: the whole compact UI is drawn in OnHeaderGUI and the
 	/// inspector body is left empty.
 	/// </summary>
+	[CustomEditor(typeof(GameObject))]
 	public class CustomGameObjectEditor : Editor 
 	{
         AssetView assetView;

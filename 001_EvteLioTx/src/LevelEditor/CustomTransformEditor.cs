@@ -6,6 +6,7 @@ using EvteLio.Tx.Helpers;
 namespace EvteLio.Tx.LevelEditor
 {
     //draws a custom transform that snaps if the object has an AssetView and snapping is activated
+    [CustomEditor(typeof(Transform))]
     public class CustomTransformEditor : Editor
     {
         // Serialized property for position

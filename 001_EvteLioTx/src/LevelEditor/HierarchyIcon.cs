@@ -1,6 +1,5 @@
 using UnityEditor;
 using UnityEngine;
-using UnityEditorInternal;
 using EvteLio.Tx.View;
 using EvteLio.Tx.Helpers;
 

@@ -1,7 +1,6 @@
 using System;
 using EvteLio.Tx.View;
 using UnityEditor;
-using Mat = EvteLio.Tx.Material;
 using System.IO;
 using EvteLio.Tx.Helpers;
 using UnityEngine;

@@ -4,6 +4,7 @@ using UnityEngine;
 
 namespace EvteLio.Tx.LevelEditor
 {
+    [CustomEditor(typeof(LightAsset))]
     public class LightEditor : AssetViewEditor
     {
         SerializedObject light;

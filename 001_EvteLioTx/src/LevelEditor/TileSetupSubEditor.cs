@@ -2,7 +2,6 @@ using System;
 using UnityEditor;
 using UnityEngine;
 using EvteLio.Tx.View;
-using UnityEditorInternal;
 
 namespace EvteLio.Tx.LevelEditor
 {

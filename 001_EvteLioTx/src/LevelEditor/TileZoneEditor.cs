@@ -4,6 +4,7 @@ using UnityEngine;
 
 namespace EvteLio.Tx.LevelEditor
 {
+    [CustomEditor(typeof(TileZone))]
     public class TileZoneEditor : AssetViewEditor
     {
         TileZone selectorBox;

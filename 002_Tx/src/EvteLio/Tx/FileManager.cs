@@ -6,7 +6,6 @@ using System;
 using System.IO;
 using EvteLio.Tx.JObjectSerialization;
 using UnityEngine;
-using Lua;
 
 namespace EvteLio.Tx
 {

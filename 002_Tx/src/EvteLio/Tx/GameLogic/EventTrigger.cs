@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Lua;
 
 using JObject = EvteLio.Tx.JObjectSerialization.JObject;
 using JArray = EvteLio.Tx.JObjectSerialization.JArray;
@@ -12,14 +11,6 @@ using EvteLio.Lua;
 
 namespace EvteLio.Tx.GameLogic
 {
-	/// <summary>
-	/// GameLogicManager keeps one trigger list per value.
-	/// </summary>
-	public enum EventType
-    {
-        OnZoneEnter, OnGameLoad, OnNewGame, OnBattleEnd
-    }
-
     /// <summary>
     /// A wrapper class for the more complex events occurring in the game. Event consists of a type that has to correspond to the GameEvents.
     /// </summary>

@@ -11,6 +11,9 @@ namespace EvteLio.Tx.GameLogic
         OnSectorLoad,
         OnSectorUnload,
         OnSectorClear,
-        OnUnitKilled
+        OnUnitKilled,
+        OnGameLoad,
+        OnNewGame,
+        OnBattleEnd
     }
 }

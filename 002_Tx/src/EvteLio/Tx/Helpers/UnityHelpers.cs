@@ -1,7 +1,6 @@
 using System;
 using System.Reflection;
 using UnityEngine;
-using UnityEngine.Rendering;
 using EvteLio.Tx.Entities;
 
 namespace EvteLio.Tx.Helpers{

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using EvteLio.Tx.Controllers;
 using EvteLio.Tx.JObjectSerialization;
 
 namespace EvteLio.Tx.View

@@ -77,7 +77,7 @@ namespace EvteLio.Tx.View{
 		}
 		[SerializeField]
 		private AnimationCurve outOfBoundsCameraAngle;
-		public void Rotate(int byQuaters, bool immediatly){
+		public void Rotate(int byQuaters, bool immediatly = false){
 			// Angles are quarter turns offset by 45 degrees; e.g. a y of 135 gives quarter 1.
 			int quaters = Mathf.RoundToInt((targetRotation.eulerAngles.y - 45) / 90);
 			RotateTo(quaters + byQuaters, immediatly);
@@ -90,10 +90,10 @@ namespace EvteLio.Tx.View{
 			}
 			OnCameraRotate(quaters);
 		}
-		public void PanBy(Vector3 worldspaceDelta, bool immediatly){
+		public void PanBy(Vector3 worldspaceDelta, bool immediatly = false){
 			PanTo(cameraPosition + worldspaceDelta, immediatly);
 		}
-		public void PanByCameraSpace(Vector3 delta, bool immediatly){
+		public void PanByCameraSpace(Vector3 delta, bool immediatly = false){
 			PanTo(cameraContainer.TransformPoint(delta), immediatly);
 		}
 		public void PanTo(Vector3 position, bool immediatly){

@@ -1,4 +1,3 @@
-using EvteLio.Tx.GameFramework;
 using UnityEngine;
 
 namespace EvteLio.Tx.View

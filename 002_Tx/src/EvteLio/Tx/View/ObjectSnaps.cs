@@ -5,9 +5,9 @@ namespace EvteLio.Tx.View
     /// </summary>
     public enum PositionSnaps
     {
-        Free,
-        Corner,
-        Center
+        None,
+        Round,
+        Floor
     }
 
     /// <summary>
@@ -15,7 +15,7 @@ namespace EvteLio.Tx.View
     /// </summary>
     public enum RotationSnaps
     {
-        Free,
-        NinetyDegrees
+        None,
+        RightAngles
     }
 }

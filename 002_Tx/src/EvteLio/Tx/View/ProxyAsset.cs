@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using EvteLio.Tx.GameServices;
 using EvteLio.Tx.JObjectSerialization;
 
 namespace EvteLio.Tx.View
