@@ -156,7 +156,7 @@ namespace UnityStandIn
         }
 
         /// <summary>One pass of the inspector of the selected object: its header, then each
-        /// component's editor. OnValidate follows a change.</summary>
+        /// component's editor. A change calls OnValidate on the object's scripts.</summary>
         public static void DrawInspector()
         {
             SyncInspectors();
@@ -166,7 +166,9 @@ namespace UnityStandIn
                 Pass("Inspector " + e.target.GetType().Name + " " + e.target.name, () =>
                 {
                     if (e.target is GameObject) e.DrawHeader(); else e.OnInspectorGUI();
-                    if (GUI.changed && e.target is MonoBehaviour) Messages.Call(e.target, "OnValidate");
+                    GameObject owner = e.target is Component ? ((Component)e.target).gameObject : e.target as GameObject;
+                    if (GUI.changed && owner != null)
+                        foreach (MonoBehaviour mb in owner.GetComponents<MonoBehaviour>()) Messages.Call(mb, "OnValidate");
                 });
                 SyncInspectors();
             }

@@ -117,7 +117,8 @@ namespace UnityEngine
             get
             {
                 float sx = Mathf.Clamp(2 * (w * x - y * z), -1, 1);
-                float ex = (float)Math.Asin(sx) * Mathf.Rad2Deg;
+                float m10 = 2 * (x * y + w * z), m11 = 1 - 2 * (x * x + z * z);
+                float ex = Mathf.Atan2(sx, Mathf.Sqrt(m10 * m10 + m11 * m11)) * Mathf.Rad2Deg;
                 float ey, ez;
                 if (Math.Abs(sx) > 0.99999f)
                 {

@@ -250,8 +250,8 @@ namespace EvteLio.Tx
                 return false;
 
             // The file name is used as a search pattern, so any '*' or '?' in it matches other
-            // files too.
-            string[] files = Directory.GetFiles(dir, Path.GetFileName(path));
+            // files too. The match ignores case on every platform.
+            string[] files = Directory.GetFiles(dir, Path.GetFileName(path), new EnumerationOptions { MatchCasing = MatchCasing.CaseInsensitive });
 
             if (files != null && files.Length > 0)
                 return true;

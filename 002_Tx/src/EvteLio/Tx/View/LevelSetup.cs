@@ -36,7 +36,7 @@ namespace EvteLio.Tx.View
         public bool cameraDirectionNW = true;
 
         /// <summary>
-        /// Dawn, day, dusk and night; null uses defaultAmbientLights.
+        /// Dawn, day, dusk and night; null or fewer than four uses defaultAmbientLights.
         /// </summary>
         public Color[] ambientLights = null;
         public Color[] defaultAmbientLights = new Color[] {
@@ -68,7 +68,7 @@ namespace EvteLio.Tx.View
                 toggler.Toggle(timeOfDay, weather);
             }
 
-            Color[] lights = ambientLights != null ? ambientLights : defaultAmbientLights;
+            Color[] lights = ambientLights != null && ambientLights.Length == 4 ? ambientLights : defaultAmbientLights;
             int index = 1;
             if (timeOfDay == DayCycle.Dawn)
                 index = 0;
