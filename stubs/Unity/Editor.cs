@@ -52,7 +52,7 @@ namespace UnityEditor
         /// <summary>The type's own editor, else one for a base type with editorForChildClasses.</summary>
         public static Type EditorTypeFor(Type inspected)
         {
-            var editors = AppDomain.CurrentDomain.GetAssemblies().SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException) { return new Type[0]; } })
+            var editors = SceneRegistry.Types()
                 .Where(t => typeof(Editor).IsAssignableFrom(t) && !t.IsAbstract)
                 .SelectMany(t => t.GetCustomAttributes<CustomEditor>(false).Select(a => new { t, a })).ToList();
             var own = editors.FirstOrDefault(e => e.a.inspectedType == inspected);

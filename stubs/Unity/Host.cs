@@ -55,7 +55,7 @@ namespace UnityStandIn
 
         static IEnumerable<Type> AllTypes()
         {
-            return AppDomain.CurrentDomain.GetAssemblies().SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException) { return new Type[0]; } });
+            return SceneRegistry.Types();
         }
 
         public static void InitializeOnLoad()

@@ -307,16 +307,30 @@ namespace UnityEngine
             foreach (GameObject d in Tree(g, true)) d.isAsset = asset;
         }
 
+        /// <summary>Types of the stand-in and of every assembly built against it, loading the
+        /// ones they reference.</summary>
+        public static IEnumerable<Type> Types()
+        {
+            string me = typeof(Object).Assembly.GetName().Name;
+            var seen = new HashSet<string>();
+            var queue = new Queue<Assembly>(AppDomain.CurrentDomain.GetAssemblies());
+            var result = new List<Type>();
+            while (queue.Count > 0)
+            {
+                Assembly a = queue.Dequeue();
+                if (!seen.Add(a.FullName)) continue;
+                var refs = a.GetReferencedAssemblies();
+                if (a.GetName().Name != me && !refs.Any(r => r.Name == me)) continue;
+                foreach (AssemblyName r in refs)
+                    if (!seen.Contains(r.FullName)) { try { queue.Enqueue(Assembly.Load(r)); } catch (Exception) { } }
+                try { result.AddRange(a.GetTypes()); } catch (ReflectionTypeLoadException e) { result.AddRange(e.Types.Where(t => t != null)); }
+            }
+            return result;
+        }
+
         public static Type FindType(string name)
         {
-            foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
-            {
-                Type t;
-                try { t = a.GetTypes().FirstOrDefault(x => x.Name == name || x.FullName == name); }
-                catch (ReflectionTypeLoadException) { continue; }
-                if (t != null) return t;
-            }
-            return null;
+            return Types().FirstOrDefault(x => x.Name == name || x.FullName == name);
         }
 
         internal static void OnAdded(Component c)

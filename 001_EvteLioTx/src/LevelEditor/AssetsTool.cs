@@ -493,10 +493,10 @@ namespace EvteLio.Tx.LevelEditor
 
             string relativePath = path.Substring(index);
             // parts[0] is always "Source Assets" and parts[1] is the group, so a file directly in
-            // the source assets folder has no group.
+            // the source assets folder (two parts) has no group.
             string[] parts = relativePath.Split(new char[] { '/' }, System.StringSplitOptions.RemoveEmptyEntries);
             string groupPath = "";
-            if (parts.Length > 1)
+            if (parts.Length > 2)
             {
                 groupPath = parts[0] + "/" + parts[1];
             }
