@@ -43,7 +43,7 @@ namespace UnityEditor
         public bool DrawDefaultInspector()
         {
             foreach (FieldInfo f in Serializer.Fields(targetRef.GetType()))
-                if (!f.IsDefined(typeof(HideInInspector), true) && f.DeclaringType.Assembly != typeof(Object).Assembly || targetRef.GetType().Assembly == typeof(Object).Assembly)
+                if (!f.IsDefined(typeof(HideInInspector), true))
                     GUIScreen.Line("Field " + SerializedProperty.Nicify(f.Name) + " = " + SerializedProperty.Show(f.GetValue(targetRef)));
             return false;
         }
@@ -273,7 +273,7 @@ namespace UnityEditor
         public static void Space() { GUIScreen.Space(6); }
         public static void PrefixLabel(string label) { GUILayout.Label(label); }
         public static void LabelField(string label, params GUILayoutOption[] o) { GUILayout.Label(label, o); }
-        public static void LabelField(string label, GUIStyle style, params GUILayoutOption[] o) { GUILayout.Label(label, o); }
+        public static void LabelField(string label, GUIStyle style, params GUILayoutOption[] o) { GUILayout.Label(label, style, o); }
         public static void HelpBox(string message, MessageType type)
         {
             GUIScreen.Place(null);

@@ -53,7 +53,7 @@ namespace UnityEngine
         public int fontSize;
         public GUIStyle() { }
         public GUIStyle(string name) { this.name = name; }
-        public GUIStyle(GUIStyle other) { name = other.name; fixedHeight = other.fixedHeight; fixedWidth = other.fixedWidth; normal.background = other.normal.background; }
+        public GUIStyle(GUIStyle other) { name = other.name; fixedHeight = other.fixedHeight; fixedWidth = other.fixedWidth; normal.background = other.normal.background; border = new RectOffset(other.border.left, other.border.right, other.border.top, other.border.bottom); }
         public static GUIStyle none { get { return new GUIStyle("none"); } }
         public static implicit operator GUIStyle(string name) { return new GUIStyle(name); }
     }
@@ -80,7 +80,7 @@ namespace UnityEngine
         public static Rect lastRect;
         static string labelBefore;
 
-        class Group { public bool horizontal; public float x0, y0, cx, cy, w, h, width; public Rect outer; public bool scroll, area; }
+        class Group { public bool horizontal; public float x0, y0, cx, cy, w, h, width, ox, oy; public Rect outer; public bool scroll, area; }
         static Stack<Group> groups = new Stack<Group>();
 
         /// <summary>Starts one pass of a window or inspector.</summary>
@@ -155,9 +155,10 @@ namespace UnityEngine
         {
             Group p = groups.Peek();
             float x = p.horizontal ? p.cx : p.x0, y = p.horizontal ? p.y0 : p.cy;
-            float width = Opt(options, "Width", p.horizontal ? HorizontalWidth : p.width);
-            Group g = new Group { horizontal = horizontal, x0 = x, y0 = y, cx = x, cy = y, width = width, scroll = scroll };
-            if (scroll) { g.outer = new Rect(x, y, width, 0); g.x0 = g.y0 = g.cx = g.cy = 0; }
+            float width = Opt(options, "Width", p.horizontal ? Math.Max(HorizontalWidth, p.width - (p.cx - p.x0)) : p.width);
+            Group g = new Group { horizontal = horizontal, x0 = x, y0 = y, cx = x, cy = y, width = width, scroll = scroll, ox = p.ox, oy = p.oy };
+            if (scroll) { g.outer = new Rect(x, y, width, 0); g.x0 = g.y0 = g.cx = g.cy = 0; g.ox += x; g.oy += y; }
+            labelBefore = null;
             groups.Push(g);
             return new Rect(x, y, width, 0);
         }
@@ -165,6 +166,7 @@ namespace UnityEngine
         internal static Rect End()
         {
             Group g = groups.Pop();
+            labelBefore = null;
             Rect r = g.scroll ? new Rect(g.outer.x, g.outer.y, g.width, g.h) : new Rect(g.x0, g.y0, g.horizontal ? g.w : g.width, g.h);
             Group p = groups.Peek();
             if (p.horizontal) { p.cx = r.x + r.width + Spacing; p.w = p.cx - p.x0; p.h = Math.Max(p.h, r.height); }
@@ -175,9 +177,22 @@ namespace UnityEngine
 
         internal static void BeginArea(Rect r)
         {
-            groups.Push(new Group { x0 = r.x, y0 = r.y, cx = r.x, cy = r.y, width = r.width, area = true });
+            Group p = groups.Peek();
+            groups.Push(new Group { x0 = r.x, y0 = r.y, cx = r.x, cy = r.y, width = r.width, area = true, ox = p.ox, oy = p.oy });
         }
         internal static void EndArea() { if (groups.Count > 1) groups.Pop(); }
+
+        /// <summary>Whether this pass's event is a mouse down inside r (a rect of the current
+        /// group); the control then takes the event.</summary>
+        internal static bool Clicked(Rect r)
+        {
+            Group g = groups.Peek();
+            Event e = Event.current;
+            if (e.type != EventType.MouseDown || !new Rect(r.x + g.ox, r.y + g.oy, r.width, r.height).Contains(e.mousePosition)) return false;
+            e.Use();
+            GUI.changed = true;
+            return true;
+        }
 
         internal static string F(float f) { return f.ToString("0.###", CultureInfo.InvariantCulture); }
         internal static float ParseFloat(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
@@ -189,6 +204,7 @@ namespace UnityEngine
             string key = Key(label, kind), v;
             Rect r = Place(options);
             if (Take(key, out v)) value = v == null ? !value : bool.Parse(v);
+            else if (Clicked(r)) value = !value;
             Line(kind + " [" + key + "] = " + value + " " + R(r));
             return value;
         }
@@ -197,7 +213,7 @@ namespace UnityEngine
             string key = Key(label, kind), v;
             Place(options);
             if (Take(key, out v)) value = v ?? "";
-            Line(kind + " [" + key + "] = " + value);
+            Line(kind + " [" + key + "] = " + value + (GUI.enabled ? "" : " (disabled)"));
             return value;
         }
     }
@@ -234,7 +250,8 @@ namespace UnityEngine
         public static void Label(GUIContent content, GUIStyle style, params GUILayoutOption[] o)
         {
             Rect r = GUIScreen.Place(o);
-            GUIScreen.Line("Label " + content + " " + GUIScreen.R(r));
+            bool boxed = style != null && style.border.left + style.border.right + style.border.top + style.border.bottom > 0;
+            GUIScreen.Line("Label " + content + (boxed ? " (highlighted)" : "") + " " + GUIScreen.R(r));
             GUIScreen.Label(content.text);
         }
         public static bool Button(string text, params GUILayoutOption[] o) { return Button(new GUIContent(text), GUIStyle.none, o); }
@@ -243,7 +260,7 @@ namespace UnityEngine
         {
             string key = GUIScreen.Key(content.text != "" ? content.text : content.image != null ? content.image.name : "", "Button"), v;
             Rect r = GUIScreen.Place(o);
-            bool pressed = GUIScreen.Take(key, out v);
+            bool pressed = GUIScreen.Take(key, out v) || GUIScreen.Clicked(r);
             GUIScreen.Line("Button [" + key + "]" + (GUI.enabled ? "" : " (disabled)") + " " + GUIScreen.R(r));
             return pressed && GUI.enabled;
         }

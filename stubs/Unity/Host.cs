@@ -50,6 +50,7 @@ namespace UnityStandIn
             Event.current = new Event();
             Application.isPlaying = false;
             Time.time = 0;
+            SceneView.lastActiveSceneView = new SceneView { title = "Scene" };
             ClearScreen();
         }
 
@@ -117,20 +118,28 @@ namespace UnityStandIn
             SceneRegistry.FlushDestroys();
         }
 
+        /// <summary>An event is handled by one host pass, then the screen repaints.</summary>
+        static void EndEvent() { Event.current = new Event { mousePosition = Event.current.mousePosition }; }
+
         /// <summary>One OnGUI pass of every open window.</summary>
         public static void DrawWindows()
         {
             foreach (EditorWindow w in EditorWindow.open.ToList())
                 if (EditorWindow.open.Contains(w)) Pass("Window " + w.title, () => Messages.Call(w, "OnGUI"));
+            EndEvent();
         }
 
-        /// <summary>Editor ticks: Update and OnInspectorUpdate of the open windows, dt seconds apart.</summary>
+        /// <summary>Editor ticks, dt seconds apart: Update and OnInspectorUpdate of the open windows,
+        /// and Update of [ExecuteInEditMode] scripts.</summary>
         public static void EditorTicks(int count, float dt)
         {
             for (int i = 0; i < count; i++)
             {
                 EditorApplication.timeSinceStartup += dt;
                 foreach (EditorWindow w in EditorWindow.open.ToList()) { Messages.Call(w, "OnInspectorUpdate"); Messages.Call(w, "Update"); }
+                if (!Application.isPlaying)
+                    foreach (MonoBehaviour mb in Object.FindObjectsOfType<MonoBehaviour>().Where(m => m.enabled && m.GetType().IsDefined(typeof(ExecuteInEditMode), true)))
+                        Messages.Call(mb, "Update");
             }
         }
 
@@ -142,17 +151,30 @@ namespace UnityStandIn
 
         static void SyncInspectors()
         {
+            for (int i = 0; i < 3 && Sync(); i++) { }
+        }
+
+        /// <summary>Builds the selection's editors; true when that changed the selection.</summary>
+        static bool Sync()
+        {
             Object sel = Selection.activeObject;
-            if (ReferenceEquals(sel, inspected) && inspectors.All(e => Object.Alive(e.target))) return;
+            if (sel is Component) sel = ((Component)sel).gameObject;
+            if (ReferenceEquals(sel, inspected) && inspectors.All(e => Object.Alive(e.target))) return false;
             foreach (Editor e in inspectors) Messages.Call(e, "OnDisable");
             inspectors.Clear();
             inspected = sel;
-            if (sel == null) return;
+            if (sel == null) return false;
             GameObject go = sel as GameObject;
-            if (go == null) { inspectors.Add(Editor.CreateEditor(sel)); return; }
-            inspectors.Add(Editor.CreateEditor(go));
-            foreach (Component c in go.components.ToList())
-                if (Object.Alive(c)) inspectors.Add(Editor.CreateEditor(c));
+            if (go == null) inspectors.Add(Editor.CreateEditor(sel));
+            else
+            {
+                inspectors.Add(Editor.CreateEditor(go));
+                foreach (Component c in go.components.ToList())
+                    if (Object.Alive(c))
+                        inspectors.Add(Editor.CreateEditor(c));
+            }
+            Object now = Selection.activeObject is Component ? ((Component)Selection.activeObject).gameObject : Selection.activeObject;
+            return !ReferenceEquals(now, sel);
         }
 
         /// <summary>One pass of the inspector of the selected object: its header, then each
@@ -160,9 +182,10 @@ namespace UnityStandIn
         public static void DrawInspector()
         {
             SyncInspectors();
+            Object shown = inspected;
             foreach (Editor e in inspectors.ToList())
             {
-                if (!Object.Alive(e.target)) continue;
+                if (!Object.Alive(e.target) || !ReferenceEquals(shown, inspected)) continue;
                 Pass("Inspector " + e.target.GetType().Name + " " + e.target.name, () =>
                 {
                     if (e.target is GameObject) e.DrawHeader(); else e.OnInspectorGUI();
@@ -172,13 +195,13 @@ namespace UnityStandIn
                 });
                 SyncInspectors();
             }
+            EndEvent();
         }
 
         /// <summary>One scene view pass: OnDrawGizmos of the scene, the inspectors' OnSceneGUI,
         /// then onSceneGUIDelegate.</summary>
         public static void DrawSceneView()
         {
-            if (SceneView.lastActiveSceneView == null) SceneView.lastActiveSceneView = new SceneView { title = "Scene" };
             SceneView sv = SceneView.lastActiveSceneView;
             Camera.current = sv.camera;
             Gizmos.drawn.Clear();
@@ -191,6 +214,7 @@ namespace UnityStandIn
             });
             foreach (string g in Gizmos.drawn) GUIScreen.lines.Add("  " + g);
             Camera.current = null;
+            EndEvent();
         }
 
         /// <summary>The hierarchy rows (scene objects) and project rows (assets under Assets).</summary>

@@ -451,10 +451,10 @@ namespace EvteLio.Tx.LevelEditor
 					// Create Tile button
 					if(GUILayout.Button("Create Tiles"))
 					{
-						// Resets the stored size to 1 before ApplyIntialSetup rebuilds the grid.
+						// Resets the stored size to 1, then Reconstruct rebuilds the grid from it.
 						assetView.width = assetView.height = assetView.depth = 1;	
 						blocks = new BlockView[1];
-						ApplyIntialSetup();
+						Reconstruct();
 					}
 					return;
 				}

@@ -42,12 +42,14 @@ namespace EvteLio.Tx.View
         }
 
         /// <summary>
-        /// Null when the position falls outside the stored tile data.
+        /// Null when the position falls outside the grid or the stored tile data.
         /// </summary>
         public BlockData GetBlockAtLocalTileUnitPosition(int x, int z, int y)
         {
+            if (x < 0 || z < 0 || y < 0 || x >= width || z >= depth || y >= height)
+                return null;
             int index = GetBlockIndexFromPosition(x, z, y);
-            if (index < 0 || index >= tileData.Count)
+            if (index >= tileData.Count)
                 return null;
             return tileData[index];
         }
