@@ -38,9 +38,9 @@ namespace Example
             {
                 string verb = args[i];
                 int n;
-                if (!arity.TryGetValue(verb, out n) || i + n >= args.Length + (n == 0 ? 1 : 0) && i + n > args.Length - 1 + 1)
+                if (!arity.TryGetValue(verb, out n))
                 {
-                    Console.Error.WriteLine("Unknown command or missing arguments: " + verb);
+                    Console.Error.WriteLine("Unknown command: " + verb);
                     return 2;
                 }
                 string[] a = args.Skip(i + 1).Take(n).ToArray();

@@ -100,8 +100,6 @@ namespace UnityEditor
         }
 
         public static void Refresh() { }
-        public static void SaveAssets() { }
-        public static void ImportAsset(string path) { }
         public static string[] GetLabels(Object obj) { string[] l; return labels.TryGetValue(obj, out l) ? l : new string[0]; }
         public static void SetLabels(Object obj, string[] l) { labels[obj] = l; }
         public static string AssetPathToGUID(string path)
@@ -387,7 +385,6 @@ namespace UnityEditor
     {
         public static void RegisterCompleteObjectUndo(Object o, string name) { }
         public static void RegisterCreatedObjectUndo(Object o, string name) { }
-        public static void RecordObject(Object o, string name) { }
     }
 
     public static class ArrayUtility
@@ -398,9 +395,7 @@ namespace UnityEditor
 
     public class AssetImporter : Object
     {
-        internal static Dictionary<string, AssetImporter> importers = new Dictionary<string, AssetImporter>();
         public string assetPath = "";
-        public static AssetImporter GetAtPath(string path) { AssetImporter i; return importers.TryGetValue(path, out i) ? i : null; }
     }
     public enum ModelImporterMaterialName { BasedOnTextureName = 0, BasedOnMaterialName = 1, BasedOnModelNameAndMaterialName = 2 }
     public enum ModelImporterMaterialSearch { Local = 0, RecursiveUp = 1, Everywhere = 2 }

@@ -81,7 +81,6 @@ namespace UnityEditor
         public string title = "";
         public Vector2 minSize, maxSize;
         public Rect position = new Rect(0, 0, 300, 300);
-        public GUIContent titleContent { get { return new GUIContent(title); } set { title = value.text; } }
 
         public static T GetWindow<T>(params Type[] desiredDockNextTo) where T : EditorWindow { return (T)GetWindow(typeof(T), false, typeof(T).Name, true); }
         public static EditorWindow GetWindow(Type t, bool utility, string title) { return GetWindow(t, utility, title, true); }
@@ -102,7 +101,6 @@ namespace UnityEditor
             Messages.Call(this, "OnDestroy");
         }
         public void Show() { }
-        public void Focus() { }
         public void Repaint() { }
         public void ShowNotification(GUIContent c) { GUIScreen.Line("Notification: " + c.text); }
     }
@@ -113,7 +111,6 @@ namespace UnityEditor
         internal Object target;
         List<SerializedProperty> props = new List<SerializedProperty>();
         public SerializedObject(Object target) { this.target = target; }
-        public Object targetObject { get { return target; } }
         public SerializedProperty FindProperty(string name)
         {
             var p = props.FirstOrDefault(x => x.name == name);
@@ -178,13 +175,8 @@ namespace UnityEditor
 
         public string displayName { get { return Nicify(name.StartsWith("m_") ? name.Substring(2) : name); } }
         public bool boolValue { get { return (bool)value; } set { Set(value); } }
-        public int intValue { get { return Convert.ToInt32(value); } set { Set(type.IsEnum ? Enum.ToObject(type, value) : (object)value); } }
-        public float floatValue { get { return Convert.ToSingle(value); } set { Set(value); } }
-        public string stringValue { get { return (string)value; } set { Set(value); } }
         public Vector3 vector3Value { get { return (Vector3)value; } set { Set(value); } }
         public Quaternion quaternionValue { get { return (Quaternion)value; } set { Set(value); } }
-        public Color colorValue { get { return (Color)value; } set { Set(value); } }
-        public Object objectReferenceValue { get { return value as Object; } set { Set(value); } }
         public int enumValueIndex
         {
             get { return Array.IndexOf(Enum.GetValues(type), value); }

@@ -11,13 +11,7 @@ namespace UnityEngine
     {
         /// <summary>Every message logged, prefixed by its level.</summary>
         public static List<string> messages = new List<string>();
-        public static bool echo = false;
-        static void Add(string level, object m)
-        {
-            string line = level + ": " + m;
-            messages.Add(line);
-            if (echo) Console.WriteLine(line);
-        }
+        static void Add(string level, object m) { messages.Add(level + ": " + m); }
         public static void Log(object m) { Add("Log", m); }
         public static void Log(object m, Object context) { Add("Log", m); }
         public static void LogWarning(object m) { Add("Warning", m); }
@@ -32,7 +26,6 @@ namespace UnityEngine
     {
         public static float deltaTime = 0.02f;
         public static float time;
-        public static float realtimeSinceStartup { get { return time; } }
     }
 
     public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7 }
@@ -63,24 +56,20 @@ namespace UnityEngine
     /// <summary>Input as the host sets it; the "down" and "up" sets last one frame.</summary>
     public static class Input
     {
-        public static HashSet<KeyCode> keysHeld = new HashSet<KeyCode>(), keysDown = new HashSet<KeyCode>();
-        public static HashSet<int> buttonsHeld = new HashSet<int>(), buttonsDown = new HashSet<int>(), buttonsUp = new HashSet<int>();
+        public static HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
+        public static HashSet<int> buttonsDown = new HashSet<int>(), buttonsUp = new HashSet<int>();
         public static Dictionary<string, float> axes = new Dictionary<string, float>();
         public static Vector3 mousePosition;
         public static bool GetKeyDown(KeyCode k) { return keysDown.Contains(k); }
-        public static bool GetKey(KeyCode k) { return keysHeld.Contains(k) || keysDown.Contains(k); }
         public static float GetAxisRaw(string name) { float v; return axes.TryGetValue(name, out v) ? v : 0; }
-        public static float GetAxis(string name) { return GetAxisRaw(name); }
         public static bool GetMouseButtonDown(int b) { return buttonsDown.Contains(b); }
         public static bool GetMouseButtonUp(int b) { return buttonsUp.Contains(b); }
-        public static bool GetMouseButton(int b) { return buttonsHeld.Contains(b); }
         public static void EndFrame() { keysDown.Clear(); buttonsDown.Clear(); buttonsUp.Clear(); }
     }
 
     public class Camera : Behaviour
     {
         public float fieldOfView = 60;
-        public float nearClipPlane = 0.3f;
         public bool orthographic;
         public static Camera current;
         public static Camera main { get { return allCameras.FirstOrDefault(c => c.CompareTag("MainCamera")); } }
@@ -125,7 +114,6 @@ namespace UnityEngine
     {
         public bool enabled = true;
         public Material sharedMaterial;
-        public Material material { get { return sharedMaterial; } set { sharedMaterial = value; } }
         public Bounds bounds { get { return Physics.WorldBounds(transform, GetComponent<MeshFilter>() != null && GetComponent<MeshFilter>().sharedMesh != null ? GetComponent<MeshFilter>().sharedMesh.bounds : new Bounds(Vector3.zero, Vector3.one)); } }
     }
     public class MeshRenderer : Renderer { }
@@ -243,8 +231,6 @@ namespace UnityEngine
         Dictionary<string, object> parameters = new Dictionary<string, object>();
         public void SetInteger(string name, int v) { parameters[name] = v; }
         public int GetInteger(string name) { object v; return parameters.TryGetValue(name, out v) ? (int)v : 0; }
-        public void SetFloat(string name, float v) { parameters[name] = v; }
-        public float GetFloat(string name) { object v; return parameters.TryGetValue(name, out v) ? (float)v : 0; }
         public void SetBool(string name, bool v) { parameters[name] = v; }
         public bool GetBool(string name) { object v; return parameters.TryGetValue(name, out v) && (bool)v; }
     }
@@ -266,9 +252,6 @@ namespace UnityEngine
         public static List<string> drawn = new List<string>();
         public static void DrawLine(Vector3 a, Vector3 b) { drawn.Add("line " + a + " -> " + b + " " + color); }
         public static void DrawSphere(Vector3 c, float r) { drawn.Add("sphere " + c + " r=" + r + " " + color); }
-        public static void DrawWireSphere(Vector3 c, float r) { drawn.Add("wiresphere " + c + " r=" + r + " " + color); }
-        public static void DrawCube(Vector3 c, Vector3 s) { drawn.Add("cube " + c + " " + s + " " + color); }
-        public static void DrawWireCube(Vector3 c, Vector3 s) { drawn.Add("wirecube " + c + " " + s + " " + color); }
     }
 
     public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
@@ -287,8 +270,6 @@ namespace UnityEngine
         }
         public void SetPixel(int x, int y, Color c) { pixels[y * width + x] = c; }
         public Color GetPixel(int x, int y) { return pixels[y * width + x]; }
-        public Color[] GetPixels() { return (Color[])pixels.Clone(); }
-        public void SetPixels(Color[] c) { pixels = (Color[])c.Clone(); }
         public void Apply() { }
 
         /// <summary>Decodes PNG or JPG; rows run bottom-up as in Unity.</summary>
@@ -352,8 +333,6 @@ namespace UnityEngine
             get { return _heightmapResolution; }
             set { _heightmapResolution = value; heights = new float[value, value]; }
         }
-        public int heightmapWidth { get { return _heightmapResolution; } }
-        public int heightmapHeight { get { return _heightmapResolution; } }
         public int alphamapResolution { get { return _alphamapResolution; } set { _alphamapResolution = value; alphamaps = null; } }
         public int alphamapWidth { get { return _alphamapResolution; } }
         public int alphamapHeight { get { return _alphamapResolution; } }
@@ -371,7 +350,6 @@ namespace UnityEngine
         {
             for (int j = 0; j < h.GetLength(0); j++) for (int i = 0; i < h.GetLength(1); i++) heights[y + j, x + i] = h[j, i];
         }
-        public float GetHeight(int x, int y) { return heights[y, x] * size.y; }
 
         float[,,] Maps()
         {
@@ -387,11 +365,6 @@ namespace UnityEngine
             float[,,] m = Maps(), r = new float[h, w, alphamapLayers];
             for (int j = 0; j < h; j++) for (int i = 0; i < w; i++) for (int l = 0; l < alphamapLayers; l++) r[j, i, l] = m[y + j, x + i, l];
             return r;
-        }
-        public void SetAlphamaps(int x, int y, float[,,] maps)
-        {
-            float[,,] m = Maps();
-            for (int j = 0; j < maps.GetLength(0); j++) for (int i = 0; i < maps.GetLength(1); i++) for (int l = 0; l < maps.GetLength(2); l++) m[y + j, x + i, l] = maps[j, i, l];
         }
 
         /// <summary>Bilinear height in world units at normalized x and z.</summary>
@@ -458,7 +431,6 @@ namespace UnityEngine
             SceneRegistry.creatingAsset = prev;
             return c;
         }
-        public Object mainAsset { get { return assets.FirstOrDefault(); } }
         public Object Load(string name) { return Load(name, typeof(Object)); }
         public Object Load(string name, Type type)
         {

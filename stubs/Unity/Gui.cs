@@ -24,7 +24,6 @@ namespace UnityEngine
         public EventModifiers modifiers;
         public bool control { get { return (modifiers & EventModifiers.Control) != 0; } }
         public bool shift { get { return (modifiers & EventModifiers.Shift) != 0; } }
-        public bool alt { get { return (modifiers & EventModifiers.Alt) != 0; } }
         public void Use() { type = EventType.Used; }
     }
 
@@ -41,16 +40,15 @@ namespace UnityEngine
         public override string ToString() { return text != "" ? text : image != null ? "[" + image.name + "]" : tooltip; }
     }
 
-    public class GUIStyleState { public Texture2D background; public Color textColor; }
+    public class GUIStyleState { public Texture2D background; }
 
     public class GUIStyle
     {
         public string name = "";
         public RectOffset padding = new RectOffset(), margin = new RectOffset(), border = new RectOffset();
         public GUIStyleState normal = new GUIStyleState();
-        public bool stretchHeight, stretchWidth;
+        public bool stretchHeight;
         public float fixedHeight, fixedWidth;
-        public int fontSize;
         public GUIStyle() { }
         public GUIStyle(string name) { this.name = name; }
         public GUIStyle(GUIStyle other) { name = other.name; fixedHeight = other.fixedHeight; fixedWidth = other.fixedWidth; normal.background = other.normal.background; border = new RectOffset(other.border.left, other.border.right, other.border.top, other.border.bottom); }

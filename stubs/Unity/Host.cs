@@ -46,7 +46,9 @@ namespace UnityStandIn
             EditorUtility.panelAnswers.Clear();
             EditorUtility.dialogs.Clear();
             UnityEngine.Input.axes.Clear();
+            UnityEngine.Input.mousePosition = Vector3.zero;
             UnityEngine.Input.EndFrame();
+            UnityEngine.Screen.fullScreen = false;
             Event.current = new Event();
             Application.isPlaying = false;
             Time.time = 0;
@@ -253,7 +255,6 @@ namespace UnityStandIn
         public static ModelImporter ImportModel(string path, GameObject model)
         {
             ModelImporter importer = new ModelImporter { assetPath = path };
-            AssetImporter.importers[path] = importer;
             foreach (Type t in AllTypes().Where(t => typeof(AssetPostprocessor).IsAssignableFrom(t) && !t.IsAbstract && t != typeof(AssetPostprocessor)))
             {
                 AssetPostprocessor p = (AssetPostprocessor)Activator.CreateInstance(t);

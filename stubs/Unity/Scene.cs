@@ -97,7 +97,6 @@ namespace UnityEngine
             active = value;
             if (value) SceneRegistry.WakeTree(this);
         }
-        public bool active_ { get { return active; } }
         public bool CompareTag(string t) { return tag == t; }
 
         public Component AddComponent(Type type)
@@ -240,8 +239,6 @@ namespace UnityEngine
             Vector3 s = lossyScale;
             return new Vector3(s.x == 0 ? 0 : local.x / s.x, s.y == 0 ? 0 : local.y / s.y, s.z == 0 ? 0 : local.z / s.z);
         }
-        public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-        public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
         public void Translate(Vector3 v) { Translate(v, Space.Self); }
         public void Translate(Vector3 v, Space space) { position += space == Space.Self ? rotation * v : v; }
         public void Rotate(Vector3 euler) { localRotation = localRotation * Quaternion.Euler(euler); }
@@ -297,7 +294,7 @@ namespace UnityEngine
                 {
                     if (type.IsInstanceOfType(g)) yield return g;
                     foreach (Component c in g.components.ToList())
-                        if (Object.Alive(c) && type.IsInstanceOfType(c) && (includeInactive || !(c is Behaviour) || ((Behaviour)c).enabled || true)) yield return c;
+                        if (Object.Alive(c) && type.IsInstanceOfType(c)) yield return c;
                 }
             foreach (Object o in otherObjects.ToList()) if (Object.Alive(o) && type.IsInstanceOfType(o)) yield return o;
         }

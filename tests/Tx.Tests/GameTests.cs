@@ -120,7 +120,8 @@ namespace Tx.Tests
         public void InputRotatesPansAndDragsTheRig()
         {
             Host.Play(1);
-            Assert.False(GameObject.Find("Grid") != null);
+            Assert.Null(GameObject.Find("Grid"));
+            Assert.Null(GameObject.Find("EditorSceneCamera"));
             Input.keysDown.Add(KeyCode.Q);
             Host.Play(300);
             Assert.Equal(135f, Container.eulerAngles.y, 1);
@@ -142,6 +143,16 @@ namespace Tx.Tests
             Host.Play(2);
             Vector3 drag = Container.position - start;
             Assert.True(drag.magnitude > 0.5f && Vector3.Dot(drag, Container.right) < 0, "dragged " + drag);
+
+            Input.buttonsUp.Add(1);
+            Host.Play(300);
+            start = Container.position;
+            Screen.fullScreen = true;
+            Input.mousePosition = new Vector3(0, 300, 0);
+            Host.Play(1);
+            Screen.fullScreen = false;
+            Host.Play(300);
+            Near(-Container.right * 4, Container.position - start, 0.05f);
         }
 
         [Fact]
