@@ -280,8 +280,6 @@ namespace UnityEditor
         public static bool HasKey(string k) { return values.ContainsKey(k); }
         public static string GetString(string k) { object v; return values.TryGetValue(k, out v) ? (string)v : ""; }
         public static void SetString(string k, string v) { values[k] = v; }
-        public static bool GetBool(string k) { object v; return values.TryGetValue(k, out v) && (bool)v; }
-        public static void SetBool(string k, bool v) { values[k] = v; }
         public static void DeleteKey(string k) { values.Remove(k); }
     }
 

@@ -106,14 +106,10 @@ namespace UnityEngine
     }
     public class Material : Object
     {
-        public Color color = Color.white;
-        public Material() { }
-        public Material(Material source) { color = source.color; }
     }
     public class Renderer : Component
     {
         public bool enabled = true;
-        public Material sharedMaterial;
         public Bounds bounds { get { return Physics.WorldBounds(transform, GetComponent<MeshFilter>() != null && GetComponent<MeshFilter>().sharedMesh != null ? GetComponent<MeshFilter>().sharedMesh.bounds : new Bounds(Vector3.zero, Vector3.one)); } }
     }
     public class MeshRenderer : Renderer { }
@@ -231,8 +227,6 @@ namespace UnityEngine
         Dictionary<string, object> parameters = new Dictionary<string, object>();
         public void SetInteger(string name, int v) { parameters[name] = v; }
         public int GetInteger(string name) { object v; return parameters.TryGetValue(name, out v) ? (int)v : 0; }
-        public void SetBool(string name, bool v) { parameters[name] = v; }
-        public bool GetBool(string name) { object v; return parameters.TryGetValue(name, out v) && (bool)v; }
     }
 
     public enum FogMode { Linear = 1, Exponential = 2, ExponentialSquared = 3 }

@@ -239,9 +239,7 @@ namespace UnityEngine
         public static GUILayoutOption Width(float w) { return new GUILayoutOption("Width", w); }
         public static GUILayoutOption Height(float h) { return new GUILayoutOption("Height", h); }
         public static GUILayoutOption MinWidth(float w) { return new GUILayoutOption("MinWidth", w); }
-        public static GUILayoutOption MaxWidth(float w) { return new GUILayoutOption("MaxWidth", w); }
         public static GUILayoutOption ExpandWidth(bool e) { return new GUILayoutOption("ExpandWidth", e ? 1 : 0); }
-        public static GUILayoutOption ExpandHeight(bool e) { return new GUILayoutOption("ExpandHeight", e ? 1 : 0); }
 
         public static void Label(string text, params GUILayoutOption[] o) { Label(new GUIContent(text), GUIStyle.none, o); }
         public static void Label(string text, GUIStyle style, params GUILayoutOption[] o) { Label(new GUIContent(text), style, o); }

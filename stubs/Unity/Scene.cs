@@ -161,10 +161,7 @@ namespace UnityEngine
 
         public void Invoke(string method, float delay) { invokes.Add(new Invocation { method = method, time = Time.time + delay }); }
         public void InvokeRepeating(string method, float delay, float rate) { invokes.Add(new Invocation { method = method, time = Time.time + delay, repeat = rate }); }
-        public void CancelInvoke() { invokes.Clear(); }
-        public void CancelInvoke(string method) { invokes.RemoveAll(i => i.method == method); }
         public bool IsInvoking(string method) { return invokes.Any(i => i.method == method); }
-        public static void print(object message) { Debug.Log(message); }
     }
 
     public class ScriptableObject : Object
