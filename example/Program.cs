@@ -19,7 +19,7 @@ namespace Example
         static readonly Dictionary<string, int> arity = new Dictionary<string, int> {
             { "menu", 1 }, { "windows", 0 }, { "inspector", 0 }, { "sceneview", 0 }, { "rows", 0 }, { "prefs", 1 },
             { "select", 1 }, { "press", 1 }, { "type", 2 }, { "event", 5 }, { "answer", 1 }, { "panel", 1 },
-            { "play", 1 }, { "key", 1 }, { "axis", 2 }, { "ticks", 1 }, { "import", 1 }, { "stop", 0 } };
+            { "play", 1 }, { "key", 1 }, { "axis", 2 }, { "ticks", 1 }, { "import", 1 }, { "stop", 0 }, { "newscene", 0 } };
 
         public static int Main(string[] args)
         {
@@ -87,6 +87,7 @@ namespace Example
                 case "panel": EditorUtility.panelAnswers.Enqueue(a[0]); break;
                 case "play": Host.Play(int.Parse(a[0])); Report(); break;
                 case "stop": Host.Stop(); break;
+                case "newscene": EditorApplication.NewScene(); break;
                 case "key": UnityEngine.Input.keysDown.Add((KeyCode)Enum.Parse(typeof(KeyCode), a[0])); break;
                 case "axis": UnityEngine.Input.axes[a[0]] = F(a[1]); break;
                 case "ticks": Host.EditorTicks(int.Parse(a[0]), 0.1f); break;
