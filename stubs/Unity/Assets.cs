@@ -52,7 +52,6 @@ namespace UnityEditor
         }
         static Object Keep(string path, Object o) { assets[path] = o; return o; }
         public static Object LoadAssetAtPath(string path, Type type) { Object o = LoadMainAssetAtPath(path); return type.IsInstanceOfType(o) ? o : null; }
-        public static T LoadAssetAtPath<T>(string path) where T : Object { return (T)LoadAssetAtPath(path, typeof(T)); }
 
         public static string GetAssetPath(Object obj)
         {

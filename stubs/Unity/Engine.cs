@@ -19,7 +19,6 @@ namespace UnityEngine
         public static void LogError(object m) { Add("Error", m); }
         public static void LogError(object m, Object context) { Add("Error", m); }
         public static void LogException(Exception e) { Add("Exception", e); }
-        public static void DrawLine(Vector3 a, Vector3 b, Color c) { }
     }
 
     public static class Time

@@ -10,12 +10,10 @@ namespace UnityEngine
 {
     [Flags] public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSave = 4, NotEditable = 8, HideAndDontSave = 13 }
     public enum Space { World, Self }
-    public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 
     [AttributeUsage(AttributeTargets.Field)] public class SerializeField : Attribute { }
     [AttributeUsage(AttributeTargets.Field)] public class HideInInspector : Attribute { }
     [AttributeUsage(AttributeTargets.Class)] public class ExecuteInEditMode : Attribute { }
-    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)] public class RequireComponent : Attribute { public RequireComponent(Type t) { } }
 
     public class Object
     {
@@ -42,19 +40,10 @@ namespace UnityEngine
 
         /// <summary>Deferred to the end of the frame (or of the host's command).</summary>
         public static void Destroy(Object obj) { if (Alive(obj)) SceneRegistry.pendingDestroy.Add(obj); }
-        public static void Destroy(Object obj, float t) { Destroy(obj); }
         public static void DestroyImmediate(Object obj) { SceneRegistry.DestroyNow(obj); }
         public static void DestroyImmediate(Object obj, bool allowAssets) { SceneRegistry.DestroyNow(obj); }
 
         public static Object Instantiate(Object original) { return Cloner.Instantiate(original, true); }
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-        {
-            Object o = Instantiate(original);
-            Transform t = o is GameObject ? ((GameObject)o).transform : ((Component)o).transform;
-            t.position = position; t.rotation = rotation;
-            return o;
-        }
-        public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
 
         public static Object[] FindObjectsOfType(Type type)
         {
@@ -128,7 +117,6 @@ namespace UnityEngine
             return SceneRegistry.gameObjects.FirstOrDefault(g => Alive(g) && !g.isAsset && g.activeInHierarchy && (g.name == name || TransformPath(g) == name.TrimStart('/')));
         }
         static string TransformPath(GameObject g) { return g.transform.parent == null ? g.name : TransformPath(g.transform.parent.gameObject) + "/" + g.name; }
-        public void SendMessage(string method, SendMessageOptions o = SendMessageOptions.RequireReceiver) { foreach (var c in components.OfType<MonoBehaviour>().ToList()) Messages.Call(c, method); }
     }
 
     public class Component : Object
@@ -145,7 +133,6 @@ namespace UnityEngine
         public T[] GetComponents<T>() where T : Component { return gameObjectRef.GetComponents<T>(); }
         public T GetComponentInChildren<T>() where T : Component { return gameObjectRef.GetComponentInChildren<T>(); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) where T : Component { return gameObjectRef.GetComponentsInChildren<T>(includeInactive); }
-        public void SendMessage(string method) { gameObjectRef.SendMessage(method); }
     }
 
     public class Behaviour : Component
@@ -166,7 +153,6 @@ namespace UnityEngine
 
     public class ScriptableObject : Object
     {
-        public static T CreateInstance<T>() where T : ScriptableObject { return Activator.CreateInstance<T>(); }
     }
 
     public class Transform : Component, IEnumerable
@@ -238,7 +224,6 @@ namespace UnityEngine
         }
         public void Translate(Vector3 v) { Translate(v, Space.Self); }
         public void Translate(Vector3 v, Space space) { position += space == Space.Self ? rotation * v : v; }
-        public void Rotate(Vector3 euler) { localRotation = localRotation * Quaternion.Euler(euler); }
         public void LookAt(Transform target) { LookAt(target.position); }
         public void LookAt(Vector3 target)
         {
