@@ -255,7 +255,6 @@ namespace UnityEngine
     public static class SceneRegistry
     {
         internal static List<GameObject> gameObjects = new List<GameObject>();
-        internal static List<Object> otherObjects = new List<Object>();
         internal static List<Object> pendingDestroy = new List<Object>();
         internal static bool creatingAsset;
 
@@ -278,7 +277,6 @@ namespace UnityEngine
                     foreach (Component c in g.components.ToList())
                         if (Object.Alive(c) && type.IsInstanceOfType(c)) yield return c;
                 }
-            foreach (Object o in otherObjects.ToList()) if (Object.Alive(o) && type.IsInstanceOfType(o)) yield return o;
         }
 
         internal static void MarkAsset(GameObject g, bool asset)
@@ -351,7 +349,6 @@ namespace UnityEngine
                 comp.gameObject.components.Remove(comp);
             }
             obj.destroyed = true;
-            otherObjects.Remove(obj);
         }
 
         /// <summary>Carries out the Destroy calls of this frame.</summary>
