@@ -323,8 +323,13 @@ namespace Tx.Tests
             Assert.Equal(6, view2.tilePositions.Length);
             Assert.Equal(new[] { 4, 5, 6, 4, 5, 6 }, view2.tilePositions.Select(t => t.x));
 
+            // A saved ProxyAsset loads once, as itself.
             ProxyAsset proxy = new GameObject("P").AddComponent<ProxyAsset>();
-            Assert.Equal("EvteLio.Tx.View.ProxyAsset", proxy.Serialize()["classType"]);
+            proxy.prefabID = "General/ProxyBlock";
+            ProxyAsset proxy2 = new GameObject("P2").AddComponent<ProxyAsset>();
+            proxy2.Deserialize(RoundTrip(proxy.Serialize()));
+            Assert.Equal("General/ProxyBlock", proxy2.prefabID);
+            Assert.Single(proxy2.GetComponents<ProxyAsset>());
 
             GlobalLightAsset sun = new GameObject("Sun").AddComponent<GlobalLightAsset>();
             sun.transform.localEulerAngles = new Vector3(80, 20, 0);

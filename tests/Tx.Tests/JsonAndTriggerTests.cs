@@ -84,6 +84,22 @@ namespace Tx.Tests
         }
 
         [Fact]
+        public void DestroyedTriggerViewNoLongerRunsItsTrigger()
+        {
+            GameLogicManager manager = new GameLogicManager();
+            TriggerView saved = GameObject.Find("ZoneTrigger").GetComponent<TriggerView>();
+            TriggerView view = new GameObject("Loaded").AddComponent<TriggerView>();
+            view.Deserialize(Parse(JsonConvert.SerializeObject(saved.Serialize())));
+            UnityStandIn.Host.Play(1);
+            LuaManager.Instance.RunScript("zoneEntered = 0");
+            manager.ExecuteTriggers(EventType.OnZoneEnter);
+            Object.Destroy(view.gameObject);
+            UnityStandIn.Host.Play(1);
+            manager.ExecuteTriggers(EventType.OnZoneEnter);
+            Assert.True(LuaManager.Instance.RunCondition("", "return zoneEntered == 1"));
+        }
+
+        [Fact]
         public void TriggerWithoutIdIsNotRegisteredAndDisabledOneDoesNotRun()
         {
             GameLogicManager manager = new GameLogicManager();

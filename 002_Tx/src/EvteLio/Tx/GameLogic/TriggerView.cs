@@ -22,7 +22,7 @@ namespace EvteLio.Tx.GameLogic
             trigger.view = this;
         }
 
-        protected void Destroy()
+        protected void OnDestroy()
         {
             GameLogicManager.Instance.UnregisterTrigger(trigger);
         }

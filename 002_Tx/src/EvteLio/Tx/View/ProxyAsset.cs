@@ -5,7 +5,7 @@ using EvteLio.Tx.JObjectSerialization;
 namespace EvteLio.Tx.View
 {
 	/// <summary>
-	/// Placeholder that records its concrete type name and, on load, replaces itself with that
+	/// Placeholder that records its concrete type name and, on load, replaces itself once with that
 	/// component.
 	/// </summary>
 	public class ProxyAsset : AssetView {
@@ -18,7 +18,10 @@ namespace EvteLio.Tx.View
 		public override void Deserialize (JObject data)
 		{
 			// The saved full name must resolve through Type.GetType, or AddComponent gets null.
-			ProxyAsset asset = (ProxyAsset)gameObject.AddComponent(System.Type.GetType(data.GetValue("classType").AsString()));
+			System.Type type = System.Type.GetType(data.GetValue("classType").AsString());
+			// Already the recorded class: nothing to replace, so it loads as an AssetView.
+			if (type == GetType()) { base.Deserialize(data); return; }
+			ProxyAsset asset = (ProxyAsset)gameObject.AddComponent(type);
 			// Destroy is deferred, so deserializing into the new component is still fine here.
 			Destroy(this);
 			asset.Deserialize(data);
