@@ -19,7 +19,8 @@ namespace Example
         static readonly Dictionary<string, int> arity = new Dictionary<string, int> {
             { "menu", 1 }, { "windows", 0 }, { "inspector", 0 }, { "sceneview", 0 }, { "rows", 0 }, { "prefs", 1 },
             { "select", 1 }, { "press", 1 }, { "type", 2 }, { "event", 5 }, { "answer", 1 }, { "panel", 1 },
-            { "play", 1 }, { "key", 1 }, { "axis", 2 }, { "ticks", 1 }, { "import", 1 }, { "stop", 0 }, { "newscene", 0 } };
+            { "play", 1 }, { "key", 1 }, { "axis", 2 }, { "ticks", 1 }, { "import", 1 }, { "stop", 0 }, { "newscene", 0 },
+            { "place", 1 }, { "add", 1 } };
 
         public static int Main(string[] args)
         {
@@ -88,6 +89,16 @@ namespace Example
                 case "play": Host.Play(int.Parse(a[0])); Report(); break;
                 case "stop": Host.Stop(); break;
                 case "newscene": EditorApplication.NewScene(); break;
+                case "place":
+                    UnityEngine.Object placed = PrefabUtility.InstantiatePrefab(AssetDatabase.LoadMainAssetAtPath(a[0]));
+                    if (placed == null) Console.WriteLine("No prefab at " + a[0]);
+                    Host.Select(placed);
+                    break;
+                case "add":
+                    Type type = SceneRegistry.FindType(a[0]);
+                    if (type == null || Selection.activeGameObject == null) Console.WriteLine("Cannot add " + a[0] + " to the selection");
+                    else Selection.activeGameObject.AddComponent(type);
+                    break;
                 case "key": UnityEngine.Input.keysDown.Add((KeyCode)Enum.Parse(typeof(KeyCode), a[0])); break;
                 case "axis": UnityEngine.Input.axes[a[0]] = F(a[1]); break;
                 case "ticks": Host.EditorTicks(int.Parse(a[0]), 0.1f); break;
