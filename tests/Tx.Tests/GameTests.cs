@@ -274,6 +274,7 @@ namespace Tx.Tests
             Assert.Contains("Error: No asset with the id of missing", Debug.messages);
 
             AssetManager.Instance.UnloadAllAssets();
+            AssetManager.Instance.UnloadAllAssets();
             Assert.NotNull(AssetManager.Instance.GetAsset<GameObject>("Buildings/Hut"));
         }
 

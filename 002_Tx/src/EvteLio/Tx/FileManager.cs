@@ -87,14 +87,14 @@ namespace EvteLio.Tx
                 if (!pathData.GetValue("active").As<bool>())
                     continue;
                 absolutePath = Application.streamingAssetsPath + "/Mods/" + pathData.ReadValue<string>("path", "") + relativePath;
-                absolutePath.Replace(invalidPathSeperator, pathSeperator);
+                absolutePath = absolutePath.Replace(invalidPathSeperator, pathSeperator);
                 if (DirExists(absolutePath) || FileExists(absolutePath))
                     return true;
             }
 
             // Original is checked last, so any active mod shadows it.
             absolutePath = Application.streamingAssetsPath + "/Original" + relativePath;
-            absolutePath.Replace(invalidPathSeperator, pathSeperator);
+            absolutePath = absolutePath.Replace(invalidPathSeperator, pathSeperator);
             if (DirExists(absolutePath) || FileExists(absolutePath))
                 return true;
 
@@ -117,13 +117,13 @@ namespace EvteLio.Tx
                 if (!pathData.GetValue("active").As<bool>())
                     continue;
                 absolutePath = Application.streamingAssetsPath + "/Mods/" + pathData.ReadValue<string>("path", "") + relativePath;
-                absolutePath.Replace(invalidPathSeperator, pathSeperator);
+                absolutePath = absolutePath.Replace(invalidPathSeperator, pathSeperator);
                 if (FileExists(absolutePath))
                     return absolutePath;
             }
 
             absolutePath = Application.streamingAssetsPath + "/Original" + relativePath;
-            absolutePath.Replace(invalidPathSeperator, pathSeperator);
+            absolutePath = absolutePath.Replace(invalidPathSeperator, pathSeperator);
             if (FileExists(absolutePath))
                 return absolutePath;
 
@@ -147,13 +147,13 @@ namespace EvteLio.Tx
                 if (!pathData.GetValue("active").As<bool>())
                     continue;
                 absolutePath = Application.streamingAssetsPath + "/Mods/" + pathData.ReadValue<string>("path", "") + relativePath;
-                absolutePath.Replace(invalidPathSeperator, pathSeperator);
+                absolutePath = absolutePath.Replace(invalidPathSeperator, pathSeperator);
                 if (DirExists(absolutePath))
                     return absolutePath;
             }
 
             absolutePath = Application.streamingAssetsPath + "/Original" + relativePath;
-            absolutePath.Replace(invalidPathSeperator, pathSeperator);
+            absolutePath = absolutePath.Replace(invalidPathSeperator, pathSeperator);
             if (DirExists(absolutePath))
                 return absolutePath;
 

@@ -192,9 +192,11 @@ namespace EvteLio.Tx.View
                 if(bundleName == "FileResources")
                 {
                     // For example, "/Assets/" + "icons/a.png". filePath is only set for
-                    // FileResources entries.
+                    // FileResources entries; any later file clears it.
                     ad.filePath = path + ad.path;
                 }
+                else
+                    ad.filePath = "";
                 // This is null for FileResources and Resources, which clears any earlier bundle so
                 // AssetType falls to File or ResourceFolder.
                 ad.assetBundle = assetBundle;
@@ -256,6 +258,8 @@ namespace EvteLio.Tx.View
         /// </summary>
         public void UnloadAllAssets()
         {
+            if (assets == null)
+                return;
             foreach (var kvp in assets)
             {
                 kvp.Value.Unload();

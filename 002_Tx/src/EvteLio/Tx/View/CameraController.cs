@@ -139,6 +139,8 @@ namespace EvteLio.Tx.View{
 		/// then in red.
 		/// </summary>
 		void OnDrawGizmos(){
+			if (LevelSetup.instance == null)
+				return;
 			Vector3 min = OuterBounds(new Vector3(-9999, 0, -9999));
 			Vector3 max = OuterBounds(new Vector3(9999, 0, 9999));
 			Gizmos.color = Color.yellow;

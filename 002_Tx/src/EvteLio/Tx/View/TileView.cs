@@ -15,7 +15,7 @@ namespace EvteLio.Tx.View
 				return _tileToNorth;
 			}
 			set{
-				if (_tileToNorth == null)
+				if (northWall != null)
 					northWall.Destroy();
 				_tileToNorth = value;
 				// Adopts the neighbour's wall and counts the extra reference, so it is destroyed
@@ -31,7 +31,7 @@ namespace EvteLio.Tx.View
 				return _tileToSouth;
 			}
 			set{
-				if (_tileToSouth == null)
+				if (southWall != null)
 					southWall.Destroy();
 				_tileToSouth = value;
 				southWall = value.northWall;
@@ -45,7 +45,7 @@ namespace EvteLio.Tx.View
 				return _tileToEast;
 			}
 			set{
-				if (_tileToEast == null)
+				if (eastWall != null)
 					eastWall.Destroy();
 				_tileToEast = value;
 				eastWall = value.westWall;
@@ -59,7 +59,7 @@ namespace EvteLio.Tx.View
 				return _tileToWest;
 			}
 			set{
-				if (_tileToWest == null)
+				if (westWall != null)
 					westWall.Destroy();
 				_tileToWest = value;
 				westWall = value.eastWall;
