@@ -381,6 +381,8 @@ namespace UnityEditor
     public static class Undo
     {
         public static void RegisterCompleteObjectUndo(Object o, string name) { }
+        public static void RegisterCompleteObjectUndo(Object[] o, string name) { }
+        public static void RecordObject(Object o, string name) { }
         public static void RegisterCreatedObjectUndo(Object o, string name) { }
     }
 

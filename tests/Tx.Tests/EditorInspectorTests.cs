@@ -92,6 +92,29 @@ namespace Tx.Tests
             Host.SetEvent(EventType.DragExited, new Vector2(300, 300));
             Host.DrawSceneView();
             Assert.Single(Object.FindObjectsOfType<AssetView>().Where(a => a.name == "Rock"));
+            // A later drag started elsewhere places no copy of the cancelled one.
+            DragAndDrop.PrepareStartDrag();
+            DragAndDrop.objectReferences = new Object[] { GameObject.Find("Lamp") };
+            Host.SetEvent(EventType.DragUpdated, new Vector2(300, 300));
+            Host.DrawSceneView();
+            Assert.Single(Object.FindObjectsOfType<AssetView>().Where(a => a.name == "Rock"));
+
+            // Closed and opened again, the panel loads its tree anew, so its items still drag.
+            EditorWindow.open.ToList().ForEach(w => w.Close());
+            Host.ExecuteMenuItem("TXEditor/Open Assets Panel");
+            Host.Press("Toggle");
+            Host.DrawWindows();
+            Host.SetEvent(EventType.MouseDrag, new Vector2(30, 65));
+            Host.DrawWindows();
+            Host.SetEvent(EventType.DragUpdated, new Vector2(300, 300));
+            Host.DrawSceneView();
+            Assert.Equal(2, Object.FindObjectsOfType<AssetView>().Count(a => a.name == "Rock"));
+
+            // Without a game folder the bundle can't load, and the panel says so.
+            EditorWindow.open.ToList().ForEach(w => w.Close());
+            EditorPrefs.DeleteKey("PathToGame");
+            Host.ExecuteMenuItem("TXEditor/Open Assets Panel");
+            Assert.Contains("HelpBox Warning: The asset bundle is not loaded!", Pass(Host.DrawWindows));
         }
 
         [Fact]
@@ -117,6 +140,9 @@ namespace Tx.Tests
             SetStatic(typeof(CameraControlWindow), "useGameCamera", false);
 
             EditorWindow.open.ToList().ForEach(w => w.Close());
+            GameObject.Find("CameraRig/CameraContainer/scenecam").name = "cam";
+            Host.ExecuteMenuItem("TXEditor/Open Camera Control");
+            Assert.Empty(EditorWindow.open);
             SceneRegistry.ClearScene();
             Host.ExecuteMenuItem("TXEditor/Open Camera Control");
             Assert.Empty(EditorWindow.open);
@@ -144,6 +170,7 @@ namespace Tx.Tests
             Assert.Equal("MyMod", level.modName);
             Assert.Contains("ColorField [Dawn]", screen);
             Assert.Equal(new Color(0.1f, 0.2f, 0.3f, 1), level.ambientLights[3]);
+            Assert.NotEqual(level.ambientLights[3], level.defaultAmbientLights[3]);
         }
 
         [Fact]
@@ -198,6 +225,8 @@ namespace Tx.Tests
             Assert.Contains("Property [Unique Entity ID] = ", screen);
             Assert.Contains("HelpBox Warning: Blocking can only be modified in the designated WorkbenchScene scene!", screen);
             Assert.DoesNotContain("Edit Blocking", screen);
+            Host.Select(prefab);
+            Assert.Contains("Property [Unique Entity ID] = ", Pass(Host.DrawInspector));
         }
 
         [Fact]
@@ -244,6 +273,16 @@ namespace Tx.Tests
             Assert.True(logic.Find("Block_01_00_00").gameObject.activeSelf);
             Assert.False(logic.Find("Block_00_00_00").gameObject.activeSelf);
             Assert.Contains("Label Layer : 1", Pass(Host.DrawInspector));
+            Assert.Equal(8, EditorResources.tileIcons.Skip(1).Distinct().Count());
+
+            // Lowering the height below the selected layer brings the layer down with it.
+            Host.Press("Setup");
+            Host.DrawInspector();
+            Host.Input("Tiles height", "1");
+            Host.Press("Apply");
+            Host.DrawInspector();
+            Host.Press("Blocks");
+            Assert.Contains("Label Layer : 0", Pass(Host.DrawInspector));
         }
 
         [Fact]
@@ -279,6 +318,13 @@ namespace Tx.Tests
             Host.DrawInspector();
             Near(new Vector3(6, 0, 2), crate.transform.position);
             Assert.Equal(90f, crate.transform.eulerAngles.y, 2);
+            // A cell-centred asset above the ground keeps its cell and height on an edit.
+            AssetView raised = Crate(false, new Vector3(3, 2, 5), 0);
+            raised.positionSnapping = PositionSnaps.Floor;
+            Host.Select(raised.gameObject);
+            Host.Input("Rotation", "0,90,0");
+            Host.DrawInspector();
+            Near(new Vector3(3, 2, 5), raised.transform.position);
 
             AssetView closed = Crate(false, Vector3.zero, 0);
             closed.assetInitialized = true;

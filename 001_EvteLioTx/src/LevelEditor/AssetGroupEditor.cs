@@ -54,6 +54,7 @@ namespace EvteLio.Tx.LevelEditor {
 		/// Draws the editor GUI
 		/// </summary>
 		public override void OnInspectorGUI() {
+			serializedObject.Update();
 			EditorGUILayout.PropertyField(lockTransform);
 			if (assetGroup.transform.position != Vector3.zero) {
 				EditorGUILayout.HelpBox("The group is not positioned at 0,0,0!", MessageType.Warning);

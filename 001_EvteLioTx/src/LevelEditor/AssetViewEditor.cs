@@ -37,8 +37,11 @@ namespace EvteLio.Tx.LevelEditor
                 diff += 1;
             }
 
+            // The asset info shows entityID for prefab assets too.
+            entityID = serializedObject.FindProperty("entityID");
+
             // A prefab asset in the project (no parent, but a prefab object) keeps only the
-            // resized tile list and skips sub-editor setup, property lookup and snapping.
+            // resized tile list and skips sub-editor setup, the other property lookups and snapping.
             if (PrefabUtility.GetPrefabParent(assetView) == null && PrefabUtility.GetPrefabObject(assetView) != null)
                 return;
 
@@ -47,7 +50,6 @@ namespace EvteLio.Tx.LevelEditor
             assetInitialized = serializedObject.FindProperty("_assetInitialized");            
             positionSnapping = serializedObject.FindProperty("positionSnapping");
             rotationSnapping = serializedObject.FindProperty("rotationSnapping");
-            entityID = serializedObject.FindProperty("entityID");
 
             // Snapping runs on every enable, so selecting an asset in the scene also re-aligns it
             // to the grid.
@@ -115,6 +117,8 @@ namespace EvteLio.Tx.LevelEditor
 
                 if (GUI.changed)
                 {
+                    // Applied first, so the snap reads the new modes from the component.
+                    serializedObject.ApplyModifiedProperties();
                     SnapToGrid();
                 }
             }

@@ -36,24 +36,30 @@ namespace EvteLio.Tx.LevelEditor
             // deregister for scene to draw preview
             SceneView.onSceneGUIDelegate -= sceneGUI;
 
-            // Unload(true) also destroys objects loaded from the bundle. rootItems still holds
-            // references to them, so those references turn null until the tree is rebuilt.
+            // Unload(true) also destroys objects loaded from the bundle, so the tree that refers
+            // to them is dropped too and the next open rebuilds it.
             if (AssetsTool.assetBundle != null)
             {
                 AssetsTool.assetBundle.Unload(true);
             }
+            rootItems = null;
         }
 
         void LoadAssets()
         {
             TXSetup.isPublicEditor = true;
-            // rootItems is static, so it outlives the window and every later open reuses the tree
-            // built the first time. isPublicEditor is still set before this return.
+            // rootItems is static, so a later call while the window is open reuses the tree.
+            // isPublicEditor is still set before this return.
             if (rootItems!=null)
             {
                 return;
             }
             var ourAssets = AssetsTool.ReloadAssetBundle();
+            // Without a bundle the tree stays unbuilt, and OnGUI offers to load it again.
+            if (ourAssets == null)
+            {
+                return;
+            }
 
             rootItems = new List<TreeItem>(ourAssets.Length);
             foreach (var obj in ourAssets)
@@ -78,6 +84,13 @@ namespace EvteLio.Tx.LevelEditor
         void sceneGUI(SceneView sc)
         {
             if (draggedObj == null) return;
+            // A drag that does not carry draggedObj was started elsewhere, after the panel's own
+            // drag ended without a drop.
+            if (System.Array.IndexOf(DragAndDrop.objectReferences, draggedObj) < 0)
+            {
+                draggedObj = null;
+                return;
+            }
 
             if (Event.current.type == EventType.DragUpdated || Event.current.type == EventType.DragPerform)
             {
@@ -175,10 +188,11 @@ namespace EvteLio.Tx.LevelEditor
 
                 var item = GetItemAtPos(rect.y);
 
-                // Clicking the item that is already selected returns early. Its flag was just
-                // cleared above, so the highlight turns off while selectedItem stays set.
+                // Clicking the item that is already selected returns early, with its highlight
+                // set again after the flag was cleared above.
                 if (selectedItem == item)
                 {
+                    if (item != null) item.selected = true;
                     return;
                 }
 

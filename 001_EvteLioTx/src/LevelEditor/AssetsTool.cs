@@ -532,8 +532,8 @@ namespace EvteLio.Tx.LevelEditor
             }
 
             // The trailing space stops partial matches such as ".tif" for a ".ti" extension, and
-            // an empty extension cannot match.
-            if (".png .psd .tga .tif .tiff .jpg ".Contains(extension + " "))
+            // an empty extension is ruled out first.
+            if (extension != "" && ".png .psd .tga .tif .tiff .jpg ".Contains(extension + " "))
             {
                 if (!path.Contains(texturesFolderName))
                     MoveOrDeleteIfExist(relativePath, groupPath + texturesFolderName + Path.GetFileName(relativePath));
@@ -550,7 +550,7 @@ namespace EvteLio.Tx.LevelEditor
 
         /// <summary>
         /// Unloads any previous bundle together with the objects loaded from it, then loads the
-        /// game's original source asset bundle.
+        /// game's original source asset bundle. Null, with an error logged, when it can't be loaded.
         /// </summary>
         public static Object[] ReloadAssetBundle()
         {
@@ -562,6 +562,12 @@ namespace EvteLio.Tx.LevelEditor
             }
             catch
             {
+                assetBundle = null;
+            }
+            if (assetBundle == null)
+            {
+                Debug.LogError("The source asset bundle could not be loaded from the game data folder!");
+                return null;
             }
             return assetBundle.LoadAll(typeof(GameObject));
         }

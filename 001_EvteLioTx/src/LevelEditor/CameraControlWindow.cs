@@ -49,7 +49,14 @@ namespace EvteLio.Tx.LevelEditor
                 }
             }
 
-            // If no camera named "scenecam" exists, camera is null here and this line throws.
+            // Without a camera named "scenecam" there is no rig to follow, so the window closes as
+            // it does without a LevelSetup.
+            if (window.camera == null)
+            {
+                window.initted = false;
+                window.Close();
+                return;
+            }
             window.cameraContainer = window.camera.transform.parent;
             // The distance between rig pivot and camera becomes the scene view size, so both views
             // frame the same area.

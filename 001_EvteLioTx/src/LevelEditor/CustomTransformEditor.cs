@@ -101,9 +101,16 @@ namespace EvteLio.Tx.LevelEditor
 
                 if (GUI.changed)
                 {
-                    // Writing back multiplies by the block size but does not re-add the Floor half
-                    // offset, and y becomes 0.
-                    mPosition.vector3Value = Vector3.Scale(positionUnits, TXSetup.blockSize);
+                    // Writing back re-adds the Floor half offset, multiplies by the block size and
+                    // keeps the stored height.
+                    if (assetView.positionSnapping == PositionSnaps.Floor)
+                    {
+                        positionUnits.x += 0.5f;
+                        positionUnits.z += 0.5f;
+                    }
+                    Vector3 position = Vector3.Scale(positionUnits, TXSetup.blockSize);
+                    position.y = mPosition.vector3Value.y;
+                    mPosition.vector3Value = position;
 
                     if (assetView.rotationSnapping == RotationSnaps.RightAngles)
                     {

@@ -128,14 +128,14 @@ namespace EvteLio.Tx.LevelEditor
 		{
 			get
 			{
-				// Slot 0 is never assigned and stays null.
+				// Slot 0 is never assigned and stays null; slots 1 to 8 hold each icon once.
 				if(_tileIcons == null)
 				{
 					_tileIcons = new Texture2D[9];
 					_tileIcons[1] = tileIcon_L__;
 					_tileIcons[2] = tileIcon__C_;
 					_tileIcons[3] = tileIcon_LC_;
-					_tileIcons[4] = tileIcon__CM;
+					_tileIcons[4] = tileIcon____;
 					_tileIcons[5] = tileIcon___M;
 					_tileIcons[6] = tileIcon_L_M;
 					_tileIcons[7] = tileIcon__CM;

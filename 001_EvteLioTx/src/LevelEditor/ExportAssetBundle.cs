@@ -25,7 +25,7 @@ namespace EvteLio.Tx.LevelEditor
 
         Vector2 scrollRect = Vector2.zero;
         List<string> paths = new List<string>();
-        static Rect bottomPanelRect;
+        static Rect bottomPanelRect = new Rect(5, windowSize.y - 35, windowSize.x - 10, 30);
 
         static ExportAssetBundle window;
         [MenuItem("TXEditor/Assets/Export AssetBundle...")]
@@ -64,7 +64,7 @@ namespace EvteLio.Tx.LevelEditor
             GUILayout.FlexibleSpace();
             if (GUILayout.Button("Cancel", GUILayout.Width(70)))
             {
-                window.Close();
+                Close();
             }
             EditorGUILayout.Space();
 

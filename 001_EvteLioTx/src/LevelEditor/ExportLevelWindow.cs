@@ -15,7 +15,7 @@ namespace EvteLio.Tx.LevelEditor
     public class ExportLevelWindow : EditorWindow
     {
         private static Vector2 windowSize = new Vector2(300, 200);
-        private static Rect bottomPanelRect;
+        private static Rect bottomPanelRect = new Rect(5, windowSize.y - 35, windowSize.x - 10, 30);
         private static float progress = 0;
 
         private static ExportLevelWindow window;
@@ -104,10 +104,12 @@ namespace EvteLio.Tx.LevelEditor
             for (int i = 0; i < tex.Length; i++)
             {
                 File.WriteAllBytes(path + "_splat_" + i + ".png", tex[i].EncodeToPNG());
+                DestroyImmediate(tex[i]);
             }
             Texture2D texHeight = SerializationHelper.TerrainHeightmapToTexture(LevelSetup.instance.terrain.terrainData);
             File.WriteAllBytes(path + "_height.png", texHeight.EncodeToPNG());
-            window.Close();
+            DestroyImmediate(texHeight);
+            Close();
             EditorUtility.ClearProgressBar();
         }
 
@@ -120,8 +122,10 @@ namespace EvteLio.Tx.LevelEditor
             {
                 var proto = new Dictionary<string, object>();
                 // Texture paths are stored relative to the Assets folder by cutting off the
-                // leading "Assets/". This assumes every texture lives under Assets.
-                proto.Add("texture", AssetDatabase.GetAssetPath(sProto.texture).Substring("Assets/".Length));
+                // leading "Assets/". A texture that is missing or not an asset has no path and is
+                // written as "".
+                string texturePath = AssetDatabase.GetAssetPath(sProto.texture);
+                proto.Add("texture", texturePath.StartsWith("Assets/") ? texturePath.Substring("Assets/".Length) : texturePath);
                 if (sProto.normalMap != null)
                     proto.Add("normal", AssetDatabase.GetAssetPath(sProto.normalMap).Substring("Assets/".Length));
                 tProto.Add(proto);
@@ -163,7 +167,7 @@ namespace EvteLio.Tx.LevelEditor
 
             if (GUILayout.Button("Cancel", GUILayout.Width(70)))
             {
-                window.Close();
+                Close();
             }
             EditorGUILayout.Space();
             if (GUILayout.Button("Export", GUILayout.Width(70)))

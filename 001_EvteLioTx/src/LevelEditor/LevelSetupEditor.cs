@@ -38,9 +38,9 @@ namespace EvteLio.Tx.LevelEditor
 		}
 
 		void UpdateTerrain() {
-			// Registers the terrain for undo before its size and position change, so the resize
-			// can be undone in one step.
-			Undo.RegisterCompleteObjectUndo(levelSetup.terrain, "Playing area updated");
+			// Registers the terrain, its data and its transform for undo before its size and
+			// position change, so the resize can be undone in one step.
+			Undo.RegisterCompleteObjectUndo(new UnityEngine.Object[] { levelSetup.terrain, levelSetup.terrain.terrainData, levelSetup.terrain.transform }, "Playing area updated");
 			UpdateTerrain(levelSetup, terrainWidth, terrainDepth);
 		}
 
@@ -200,13 +200,16 @@ namespace EvteLio.Tx.LevelEditor
 			EditorGUILayout.EndHorizontal();
 
 			EditorGUILayout.Space();
+			// The edits below go straight to the component, so it is recorded for undo first and
+			// marked dirty at the end when anything changed.
+			Undo.RecordObject(levelSetup, "Level setup changed");
 			levelSetup.levelName = EditorGUILayout.TextField("Sector name", levelSetup.levelName);
 			levelSetup.modName = EditorGUILayout.TextField("Mod", levelSetup.modName);
 
 			bool useCustomAmbientLights = EditorGUILayout.Toggle ("Use deafult ambient light settings", defaultAmbientValues);
 
 			// Reacts only when the toggle flips. Switching to defaults clears the custom colours;
-			// switching off assigns the default colour array as the custom one, so its four
+			// switching off assigns a copy of the default colours as the custom ones, so its four
 			// entries can be indexed below.
 			if (useCustomAmbientLights != defaultAmbientValues) {
 				defaultAmbientValues = useCustomAmbientLights;
@@ -214,9 +217,8 @@ namespace EvteLio.Tx.LevelEditor
 				if (defaultAmbientValues) {
 					levelSetup.ambientLights = null;
 				} else {
-					// This assigns the same array rather than a copy, so editing the colours below
-					// also changes defaultAmbientLights.
-					levelSetup.ambientLights = levelSetup.defaultAmbientLights;
+					// A copy, so editing the colours below leaves defaultAmbientLights as it is.
+					levelSetup.ambientLights = levelSetup.defaultAmbientLights.Clone() as Color[];
 				}
 
 			}
@@ -230,6 +232,10 @@ namespace EvteLio.Tx.LevelEditor
 				levelSetup.ambientLights[3] = EditorGUILayout.ColorField("Night", levelSetup.ambientLights[3]);
 				EditorGUI.indentLevel--;
 
+			}
+
+			if (GUI.changed) {
+				EditorUtility.SetDirty(levelSetup);
 			}
 		}
 	}

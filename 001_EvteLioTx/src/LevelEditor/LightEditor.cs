@@ -34,6 +34,7 @@ namespace EvteLio.Tx.LevelEditor
         protected override void OnSceneInspectorGUI()
         {
             base.OnSceneInspectorGUI();
+            light.Update();
             
             EditorGUILayout.PropertyField(lightType);
             EditorGUILayout.PropertyField(color);

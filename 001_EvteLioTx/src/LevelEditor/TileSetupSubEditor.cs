@@ -63,6 +63,9 @@ namespace EvteLio.Tx.LevelEditor
 			GUILayout.FlexibleSpace();
 			if(GUILayout.Button("Remove all tiles"))
 			{
+				// An empty grid removes the block objects and the tile data, as on a new asset.
+				assetView.width = assetView.height = assetView.depth = 0;
+				Reconstruct();
 				blocks = null;
 			}
 
@@ -141,10 +144,12 @@ namespace EvteLio.Tx.LevelEditor
 
 			blocks = _blocks;
 
-			// The dimensions are written only after the grid is built.
+			// The dimensions are written only after the grid is built. The selected layer stays
+			// within the new height.
 			assetView.width = tmpWidth;
 			assetView.height = tmpHeight;
 			assetView.depth = tmpDepth;
+			blockLayer = Mathf.Max(0, Mathf.Min(blockLayer, tmpHeight - 1));
 		}
 
 		/// <summary>
