@@ -23,7 +23,7 @@ namespace EvteLio.Tx.LevelEditor
         static bool exportOnlyAssetViews = false;
         static string modFolder = "MyMod";
 
-        Vector2 scrollRect = Vector2.zero;
+        Vector2 scrollPosition = Vector2.zero;
         List<string> paths = new List<string>();
         static Rect bottomPanelRect = new Rect(5, windowSize.y - 35, windowSize.x - 10, 30);
 
@@ -47,7 +47,7 @@ namespace EvteLio.Tx.LevelEditor
             modFolder = EditorGUILayout.TextField("Mod folder", modFolder);
             exportOnlyAssetViews = EditorGUILayout.Toggle("Export only AssetViews", exportOnlyAssetViews);
             EditorGUILayout.LabelField("Included folders:");
-            scrollRect = EditorGUILayout.BeginScrollView(scrollRect, "box");
+            scrollPosition = EditorGUILayout.BeginScrollView(scrollPosition, "box");
 
             foreach (string p in paths) EditorGUILayout.LabelField(p);
 

@@ -206,13 +206,13 @@ namespace EvteLio.Tx.LevelEditor
 			levelSetup.levelName = EditorGUILayout.TextField("Sector name", levelSetup.levelName);
 			levelSetup.modName = EditorGUILayout.TextField("Mod", levelSetup.modName);
 
-			bool useCustomAmbientLights = EditorGUILayout.Toggle ("Use deafult ambient light settings", defaultAmbientValues);
+			bool useDefaultAmbientLights = EditorGUILayout.Toggle ("Use deafult ambient light settings", defaultAmbientValues);
 
 			// Reacts only when the toggle flips. Switching to defaults clears the custom colours;
 			// switching off assigns a copy of the default colours as the custom ones, so its four
 			// entries can be indexed below.
-			if (useCustomAmbientLights != defaultAmbientValues) {
-				defaultAmbientValues = useCustomAmbientLights;
+			if (useDefaultAmbientLights != defaultAmbientValues) {
+				defaultAmbientValues = useDefaultAmbientLights;
 
 				if (defaultAmbientValues) {
 					levelSetup.ambientLights = null;

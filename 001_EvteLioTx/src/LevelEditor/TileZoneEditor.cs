@@ -7,19 +7,19 @@ namespace EvteLio.Tx.LevelEditor
     [CustomEditor(typeof(TileZone))]
     public class TileZoneEditor : AssetViewEditor
     {
-        TileZone selectorBox;
+        TileZone tileZone;
         int sizeW;
         int sizeD;
         protected override void OnEnable()
         {
             base.OnEnable();
             
-            selectorBox = target as TileZone;
+            tileZone = target as TileZone;
 
             // The inspector shows the local scale rounded to whole tiles. For example, 2.6 is
             // shown as 3.
-            sizeW = Mathf.RoundToInt(selectorBox.transform.localScale.x);
-            sizeD = Mathf.RoundToInt(selectorBox.transform.localScale.z);
+            sizeW = Mathf.RoundToInt(tileZone.transform.localScale.x);
+            sizeD = Mathf.RoundToInt(tileZone.transform.localScale.z);
         }
 
         protected override void OnSceneInspectorGUI()
@@ -29,11 +29,11 @@ namespace EvteLio.Tx.LevelEditor
             sizeW = EditorGUILayout.IntField("Width", sizeW);
             sizeD = EditorGUILayout.IntField("Depth", sizeD);
 
-            var vec = selectorBox.transform.localScale;
+            var vec = tileZone.transform.localScale;
 
             // Scale is written only when an entry differs from the rounded scale, so a fractional
             // scale that is not edited stays as it is. Entries below 1 are clamped to 1.
-            if (sizeW != Mathf.RoundToInt(selectorBox.transform.localScale.x))
+            if (sizeW != Mathf.RoundToInt(tileZone.transform.localScale.x))
             {
                 if (sizeW < 1)
                 {
@@ -41,7 +41,7 @@ namespace EvteLio.Tx.LevelEditor
                 }
                 vec.x = sizeW;
             }
-            if (sizeD != Mathf.RoundToInt(selectorBox.transform.localScale.z))
+            if (sizeD != Mathf.RoundToInt(tileZone.transform.localScale.z))
             {
                 if (sizeD < 1)
                 {
@@ -50,7 +50,7 @@ namespace EvteLio.Tx.LevelEditor
                 vec.z = sizeD;
             }
 
-            selectorBox.transform.localScale = vec;
+            tileZone.transform.localScale = vec;
 
         }
 

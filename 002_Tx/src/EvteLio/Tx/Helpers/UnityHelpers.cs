@@ -26,10 +26,10 @@ namespace EvteLio.Tx.Helpers{
 			string output = "";
 			Type type = obj.GetType();
 			output = "Property info for type : " + type.Name;
-			PropertyInfo[] fields = type.GetProperties(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance);
-			output += " " + fields.Length;
-			foreach(PropertyInfo field in fields){
-				output += "\n" + field.Name + " : " + field.PropertyType;
+			PropertyInfo[] properties = type.GetProperties(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance);
+			output += " " + properties.Length;
+			foreach(PropertyInfo property in properties){
+				output += "\n" + property.Name + " : " + property.PropertyType;
 			}
 			return output;
 		}
