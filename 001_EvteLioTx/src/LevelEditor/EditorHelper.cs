@@ -19,7 +19,7 @@ namespace EvteLio.Tx.LevelEditor
         /// The foldout state is not kept here. The caller must store the returned value and pass it
         /// back on the next call.
         /// </summary>
-        public static bool ArreayEditor(SerializedProperty arrayProperty, string label, bool foldout)
+        public static bool ArrayEditor(SerializedProperty arrayProperty, string label, bool foldout)
         {
             foldout = EditorGUILayout.Foldout(foldout, label);
             if (!foldout)
@@ -48,7 +48,7 @@ namespace EvteLio.Tx.LevelEditor
         /// Each element gets its own foldout, backed by the element's isExpanded flag. The renderer
         /// is called only for expanded elements.
         /// </summary>
-        public static bool ArreayEditor(SerializedProperty arrayProperty, string label, bool foldout, Action<SerializedProperty> itemRenderer)
+        public static bool ArrayEditor(SerializedProperty arrayProperty, string label, bool foldout, Action<SerializedProperty> itemRenderer)
         {
             foldout = EditorGUILayout.Foldout(foldout, label);
             if (!foldout)

@@ -132,48 +132,48 @@ namespace EvteLio.Tx.LevelEditor
         /// state lives only in these static fields, so it is lost when scripts reload.
         /// </summary>
         [MenuItem("TXEditor/Time of Day/Dawn", true)]
-        static bool SetTiemOfDawnValidate() {
+        static bool SetTimeOfDawnValidate() {
             return currentDayTime != DayCycle.Dawn;
         }
 
         [MenuItem("TXEditor/Time of Day/Dawn", false)]
-        static void SetTiemOfDawn()
+        static void SetTimeOfDawn()
         {
             currentDayTime = DayCycle.Dawn;
             LevelSetup.instance.SetTimeOfDay(currentDayTime, currentWeather);
         }
 
         [MenuItem("TXEditor/Time of Day/Day", true)]
-        static bool SetTiemOfDayValidate() {
+        static bool SetTimeOfDayValidate() {
             return currentDayTime != DayCycle.Day;
         }
 
         [MenuItem("TXEditor/Time of Day/Day", false)]
-        static void SetTiemOfDay()
+        static void SetTimeOfDay()
         {
             currentDayTime = DayCycle.Day;
             LevelSetup.instance.SetTimeOfDay(currentDayTime, currentWeather);
         }
 
         [MenuItem("TXEditor/Time of Day/Dusk", true)]
-        static bool SetTiemOfDuskValidate() {
+        static bool SetTimeOfDuskValidate() {
             return currentDayTime != DayCycle.Dusk;
         }
 
         [MenuItem("TXEditor/Time of Day/Dusk", false)]
-        static void SetTiemOfDusk()
+        static void SetTimeOfDusk()
         {
             currentDayTime = DayCycle.Dusk;
             LevelSetup.instance.SetTimeOfDay(currentDayTime, currentWeather);
         }
 
         [MenuItem("TXEditor/Time of Day/Night", true)]
-        static bool SetTiemOfNightValidate() {
+        static bool SetTimeOfNightValidate() {
             return currentDayTime != DayCycle.Night;
         }
 
         [MenuItem("TXEditor/Time of Day/Night", false)]
-        static void SetTiemOfNight()
+        static void SetTimeOfNight()
         {
             currentDayTime = DayCycle.Night;
             LevelSetup.instance.SetTimeOfDay(currentDayTime, currentWeather);

@@ -20,7 +20,7 @@ namespace EvteLio.Tx.LevelEditor
 		private BlockView[] blocks;
 
 		private string[] editType = new string[] { "Setup", "Blocks", "Sides" };
-		private int currentEditypeIndex = 0;
+		private int currentEditTypeIndex = 0;
 		private int blockLayer = 0;
 		private int tmpWidth = 1;
 		private int tmpDepth = 1;
@@ -49,7 +49,7 @@ namespace EvteLio.Tx.LevelEditor
 			tmpDepth = assetView.depth;
 			tmpHeight = assetView.height;
 
-			ApplyIntialSetup();
+			ApplyInitialSetup();
 		}
 
 		private void InitialSetupEditor()
@@ -72,7 +72,7 @@ namespace EvteLio.Tx.LevelEditor
 			EditorGUILayout.Space();
 			if(GUILayout.Button("Apply"))
 			{
-				ApplyIntialSetup();
+				ApplyInitialSetup();
 			}
 
 			EditorGUILayout.EndHorizontal();
@@ -82,7 +82,7 @@ namespace EvteLio.Tx.LevelEditor
 		/// Replaces the whole block hierarchy with a tmpWidth x tmpDepth x tmpHeight grid and
 		/// copies each block's flags from the asset's tile data.
 		/// </summary>
-		private void ApplyIntialSetup()
+		private void ApplyInitialSetup()
 		{
 			logicTransform = assetView.transform.Find("_Logic");
 			if(logicTransform != null)
@@ -257,17 +257,17 @@ namespace EvteLio.Tx.LevelEditor
 			layoutRect = EditorGUILayout.BeginVertical();
 			layoutRect.height = assetView.depth * 47 + 40;
 			// The side codes are shared with GetSideIndexFromMousePosition.
-			int blockIndex, side2; // 0 north, 1 east, 2 south, 3 west
+			int blockIndex, sideIndex; // 0 north, 1 east, 2 south, 3 west
 			if(DrawLayout(layoutRect))
 			{
-				blockIndex = GetSideIndexFromMousePosition(layoutRect, out side2);
+				blockIndex = GetSideIndexFromMousePosition(layoutRect, out sideIndex);
 				// A click inside a cell but away from the edge strips gives a valid block with
 				// side -1, so both values are checked.
-				if(blockIndex > -1 && side2 > -1)
+				if(blockIndex > -1 && sideIndex > -1)
 				{
-					if(side2 == 0)	side = blocks[blockIndex].sideNorth;
-					else if(side2 == 1)	side = blocks[blockIndex].sideEast;
-					else if(side2 == 2)	side = blocks[blockIndex].sideSouth;
+					if(sideIndex == 0)	side = blocks[blockIndex].sideNorth;
+					else if(sideIndex == 1)	side = blocks[blockIndex].sideEast;
+					else if(sideIndex == 2)	side = blocks[blockIndex].sideSouth;
 					else				side = blocks[blockIndex].sideWest;
 
 					side.blockLoS		= editLoS;
@@ -468,17 +468,17 @@ namespace EvteLio.Tx.LevelEditor
 				EditorGUILayout.BeginHorizontal();
 				GUILayout.Space(100);
 
-				int tmpIndex = GUILayout.SelectionGrid(currentEditypeIndex, editType, editType.Length);
+				int tmpIndex = GUILayout.SelectionGrid(currentEditTypeIndex, editType, editType.Length);
 				EditorGUILayout.EndHorizontal();
 				// Switching tabs updates visibility: Setup shows every layer, while Blocks and
 				// Sides show only the selected layer.
-				if(tmpIndex != currentEditypeIndex) // Then new editor
+				if(tmpIndex != currentEditTypeIndex) // Then new editor
 				{
 					// change type
-					currentEditypeIndex = tmpIndex;
+					currentEditTypeIndex = tmpIndex;
 
 					// Change editor state
-					if(currentEditypeIndex == 0)
+					if(currentEditTypeIndex == 0)
 					{
 						showAllBlocks();
 					}
@@ -488,15 +488,15 @@ namespace EvteLio.Tx.LevelEditor
 					}
 
 				}
-				if(currentEditypeIndex == 0)
+				if(currentEditTypeIndex == 0)
 				{
 					InitialSetupEditor();
 				}
-				else if(currentEditypeIndex == 1)
+				else if(currentEditTypeIndex == 1)
 				{
 					BlocksEditor();
 				}
-				else if(currentEditypeIndex == 2)
+				else if(currentEditTypeIndex == 2)
 				{
 					SidesEditor();
 				}

@@ -10,7 +10,7 @@ namespace EvteLio.Tx.View
         Dusk,
         Dawn
     }
-    public enum DayTimeee
+    public enum DayTimes
     {
         DayTime,
         NightTime
