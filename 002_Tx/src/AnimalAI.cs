@@ -87,8 +87,8 @@ public class AnimalAI : MonoBehaviour {
 			if(_wayPointsList.Count > 0){ //If we have waipoints randomize start
 				// Idles with chance idleProbability. Otherwise it runs with chance runProbability
 				// and walks the rest of the time.
-				if (Random.Range(-1.0f + idleProbability, 1.0f*idleProbability) < 0.0f) { //randomize idle percantage
-				if (Random.Range(-1.0f + runProbability, 1.0f*runProbability) < 0.0f) { //randomize run percantage
+				if (Random.Range(-1.0f + idleProbability, idleProbability) < 0.0f) { //randomize idle percantage
+				if (Random.Range(-1.0f + runProbability, runProbability) < 0.0f) { //randomize run percantage
 				Walk();
 					} else {
 				Run();
@@ -149,7 +149,7 @@ public class AnimalAI : MonoBehaviour {
 
 		// In idle-only mode, InvokeRepeating schedules the next Idle, so nothing else is queued.
 		if (_onlyIdle == false) {
-			if(Random.Range(-1.0f + runProbability, 1.0f*runProbability) < 0.0f)
+			if(Random.Range(-1.0f + runProbability, runProbability) < 0.0f)
 			{
 				Invoke("Walk", Random.Range(minIdleTime,maxIdleTime));
 			} else{
@@ -192,8 +192,8 @@ public class AnimalAI : MonoBehaviour {
 			// Counts as arrived within 0.35 units.
 			if(dir.magnitude < 0.35f) { //if animal has reached the waypoint 
 				// Same odds as in Start.
-				if (Random.Range(-1.0f + idleProbability, 1.0f*idleProbability) <= 0.0f) { //randomize idle percantage
-					if (Random.Range(-1.0f + runProbability, 1.0f*runProbability) <= 0.0f) { //randomize run percantage
+				if (Random.Range(-1.0f + idleProbability, idleProbability) <= 0.0f) { //randomize idle percantage
+					if (Random.Range(-1.0f + runProbability, runProbability) <= 0.0f) { //randomize run percantage
 						Walk();
 					} else{
 						Run();			

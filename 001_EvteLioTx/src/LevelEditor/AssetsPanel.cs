@@ -116,7 +116,7 @@ namespace EvteLio.Tx.LevelEditor
                     // The ray meets y = 0 at this distance. For example, an origin y of 10 with a
                     // direction y of -0.5 gives 20.
                     float dist = -ray.origin.y / ray.direction.y ;
-                    Vector3 pos = (ray.origin + dist * ray.direction);
+                    Vector3 pos = ray.origin + dist * ray.direction;
                     // This forces y to exactly zero so rounding error cannot leave the object
                     // slightly off the ground plane.
                     pos.y = 0;

@@ -69,7 +69,7 @@ namespace EvteLio.Tx.LevelEditor
         {
             // Aims at the centre of the scene view and intersects that ray with the y = 0 ground
             // plane; if the view looks away from the plane, the rig stays where it was.
-            Ray ray = (SceneView.lastActiveSceneView).camera.ViewportPointToRay(new Vector3(0.5f, 0.5f, 0));
+            Ray ray = SceneView.lastActiveSceneView.camera.ViewportPointToRay(new Vector3(0.5f, 0.5f, 0));
             float enter;
             if (ground.Raycast(ray, out enter))
             {

@@ -168,7 +168,7 @@ namespace EvteLio.Tx.LevelEditor
             // LevelSetup already holds.
             UpdateTerrain(setup, setup.playingAreaWidth, setup.playingAreaDepth);
 			
-			TerrainCollider terrainCollider = (setup.terrain.GetComponent<TerrainCollider>());
+			TerrainCollider terrainCollider = setup.terrain.GetComponent<TerrainCollider>();
 			// The terrain collider is set as a trigger so it takes part in raycasts without
 			// physically blocking objects.
 			terrainCollider.isTrigger = true;

@@ -89,7 +89,7 @@ public class GameLogicManager
     /// </summary>
     public void ClearAllTriggers()
     {
-        EventType[] eventTypes = ((EventType[])System.Enum.GetValues(typeof(EventType)));
+        EventType[] eventTypes = (EventType[])System.Enum.GetValues(typeof(EventType));
         eventTriggers = new Dictionary<EventType, List<EventTrigger>>(eventTypes.Length);
 
         triggers = new Dictionary<string, Trigger>();

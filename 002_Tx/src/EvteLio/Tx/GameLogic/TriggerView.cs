@@ -10,7 +10,7 @@ namespace EvteLio.Tx.GameLogic
     /// <summary>
     /// Ties an EventTrigger to the scene and exports the tiles its zones cover.
     /// </summary>
-    public class TriggerView : EvteLio.Tx.View.AssetView
+    public class TriggerView : AssetView
     {
         public EventTrigger trigger;
         public TileZone[] tileZones;

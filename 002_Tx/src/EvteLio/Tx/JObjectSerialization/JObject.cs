@@ -25,7 +25,7 @@ namespace EvteLio.Tx.JObjectSerialization{
             return (JArray)arrayValues[index];
         }
         public JObject GetDictionary(int index){
-            return (JObject)arrayValues[index];
+            return arrayValues[index];
         }
         public JValue GetValue(int index){
             return (JValue)arrayValues[index];

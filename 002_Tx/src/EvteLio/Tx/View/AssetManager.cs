@@ -160,7 +160,7 @@ namespace EvteLio.Tx.View
                 Newtonsoft.Json.JsonReader reader = new Newtonsoft.Json.JsonTextReader(sr);
                 reader.Read();
 
-                jData = EvteLio.Tx.JObjectSerialization.JObject.DeserializeArray(reader);
+                jData = JObject.DeserializeArray(reader);
             }
 
             foreach (JObject jObj in jData.arrayValues)
