@@ -79,11 +79,11 @@ namespace EvteLio.Tx.View{
 		private AnimationCurve outOfBoundsCameraAngle;
 		public void Rotate(int byQuaters, bool immediatly = false){
 			// Angles are quarter turns offset by 45 degrees; e.g. a y of 135 gives quarter 1.
-			int quaters = Mathf.RoundToInt((targetRotation.eulerAngles.y - 45) / 90);
+			int quaters = Mathf.RoundToInt((targetRotation.eulerAngles.y - TXSetup.cameraRotationOffset) / 90);
 			RotateTo(quaters + byQuaters, immediatly);
 		}
 		public void RotateTo(int quaters, bool immediatly){
-			float rotation = Mathf.Round(90 * quaters) + 45;
+			float rotation = Mathf.Round(90 * quaters) + TXSetup.cameraRotationOffset;
 			targetRotation = Quaternion.Euler(0, rotation, 0);
 			if(immediatly){
 				rayCastContainer.rotation = cameraContainer.rotation = targetRotation;
